@@ -1,0 +1,128 @@
+using System;
+using System.Collections.Generic;
+using System.Net.Http;
+using System.Xml.Linq;
+using Xamarin.Forms;
+
+namespace ixnefen
+{
+//---------------------------------------------------
+//           列表模式
+//---------------------------------------------------
+
+    public class ListPage : ContentPage
+    {
+
+        HttpClient client;
+
+        public ListPage(double i, double j)
+
+        {
+            client = new HttpClient();
+
+            // i and j are inserted with the current culture's number format, so a locale that uses
+            // a comma decimal separator sends a comma in the coordinates. The distance,
+            // transaction type and price range are fixed for every query.
+            string text1 = "<query tag=\"23434567\"><name>GetObjectsByLoaction</name><conditions><condition name=\"latitude\">" + i + "</condition><condition name=\"longitude\">" + j + "</condition><condition name=\"distance\">500</condition><condition name=\"transactionType\">sale</condition><condition name=\"priceStart\">0</condition><condition name=\"priceEnd\">不拘</condition></conditions></query>";
+
+            // 送出的參數
+            var postData = new List<KeyValuePair<string, string>>();
+            // The XML query travels as a single form field named param1, so the service receives
+            // it form-encoded rather than as a raw XML body.
+            postData.Add(new KeyValuePair<string, string>("param1", text1));
+
+            // 建立 HttpContent，並包含上述 XML 字串參數；編碼為 UTF-8
+            HttpContent content = new FormUrlEncodedContent(postData);
+
+
+            // 送出 HTTP POST 請求，取得回應內容
+            var response = client.PostAsync(Consts.HOST_01, content).Result;
+
+            // 讀取回應 XML (假設為 UTF-8 編碼)
+            var xml = response.Content.ReadAsStringAsync().Result;
+
+            // 解析 XML
+            var doc = XDocument.Parse(xml);
+
+
+            // Objects are read only from objects elements directly under the root, so a response
+            // without them yields an empty sequence and no loop passes.
+            var objectsElements = doc.Root.Elements("objects");
+            var objectElements = objectsElements.Elements("object");
+
+
+            foreach (var objectElement in objectElements)
+            {
+                {
+                    // Element returns null for a missing tag, and reading .Value on it then
+                    // throws, so every object must carry all eight tags.
+                    var objectName = objectElement.Element("name");
+                    var objectPrice = objectElement.Element("totalPrice");
+                    var objectAge = objectElement.Element("floorSpace");
+                    var objectLayout = objectElement.Element("layout");
+                    var objectAddress = objectElement.Element("address");
+                    var objectLongitude = objectElement.Element("longitude");
+                    var objectLatitude = objectElement.Element("latitude");
+                    var objectPic = objectElement.Element("thumbnail");
+
+                    var pic_string = (String)objectPic.Value;
+                    // The thumbnail must be an absolute URI, or the Uri constructor throws and the
+                    // whole page fails to build.
+                    Xamarin.Forms.Image masterImage = new Xamarin.Forms.Image()
+                    {
+                        HeightRequest = 200,
+
+                        Aspect = Aspect.Fill,
+                        Source = ImageSource.FromUri(new Uri(pic_string))
+                    };
+                    Label name_Label = new Label
+                    {
+                        Text = (String)objectName.Value,
+                    };
+                    Label price_Label = new Label
+                    {
+                        Text = (String)objectPrice.Value,
+                    };
+                    Label age_Label = new Label
+                    {
+                        Text = (String)objectAge.Value,
+                    };
+                    Label layout_Label = new Label
+                    {
+                        Text = (String)objectLayout.Value,
+                    };
+                    Label address_Label = new Label
+                    {
+                        Text = (String)objectAddress.Value,
+                    };
+                    Label longitude_Label = new Label
+                    {
+                        Text = (String)objectLongitude.Value,
+                    };
+                    Label latitude_Label = new Label
+                    {
+                        Text = (String)objectLatitude.Value,
+                    };
+                    var stackLayout = new StackLayout
+                    {
+                        Children = {
+                            masterImage,
+                            name_Label,
+                            price_Label,
+                            age_Label,
+                            layout_Label,
+                            address_Label,
+                            longitude_Label,
+                            latitude_Label
+                        }
+                    };
+                    // Content is replaced on every pass, so only the last object's layout stays on
+                    // the page. When no objects come back, the page keeps no content.
+                    Content = stackLayout;
+                }
+
+            }
+
+        }
+    }
+}

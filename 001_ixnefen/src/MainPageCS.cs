@@ -1,0 +1,58 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Maps;
+using System.Net.Http;
+
+namespace ixnefen
+{
+
+//---------------------------------------------------
+//           主畫面結構
+//---------------------------------------------------
+    public class MainPageCS : FlyoutPage
+    {
+        MasterPageCS masterPage;
+
+        //宣告與雲端溝通
+        HttpClient client;// Http 連線物件
+
+        public MainPageCS(double i, double j)
+        {
+            
+            client = new HttpClient();
+
+            masterPage = new MasterPageCS();
+            Flyout = masterPage;
+
+            // The start page is the map centred on i and j, and the menu later replaces it rather
+            // than pushing onto it.
+            Detail = new NavigationPage(new MapPage(i, j))
+            {
+                BarTextColor = Color.White,
+            };
+
+            //選單
+            masterPage.ListView.ItemSelected += OnItemSelected;
+
+        }
+
+        // Menu 中的項目是按下去的處理 
+        void OnItemSelected(object sender, SelectedItemChangedEventArgs e)
+        {
+            var item = e.SelectedItem as MasterPageItem;
+            if (item != null)
+            {
+                // TargetType must name a Page type with a public parameterless constructor, so a
+                // page needing coordinates cannot be opened from the menu.
+                Detail = new NavigationPage((Page)System.Activator.CreateInstance(item.TargetType))
+                {
+                    BarBackgroundColor = Color.FromRgb(117, 183, 36),
+                    BarTextColor = Color.White,
+                };
+                // Clearing the selection lets the same item be chosen again; this re-raises
+                // ItemSelected with a null item, which the null check ignores.
+                masterPage.ListView.SelectedItem = null;
+                IsPresented = false;
+            }
+        }
+    }
+}

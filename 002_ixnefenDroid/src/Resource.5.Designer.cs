@@ -1,0 +1,18 @@
+#pragma warning disable 1591
+
+namespace ixnefen.Droid {
+	[System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Android.Build.Tasks", "13.2.2.120")]
+	public partial class Resource {
+		
+		public partial class Drawable {
+			
+			static Drawable() {
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Drawable() {
+			}
+		}
+	}
+}
+#pragma warning restore 1591
