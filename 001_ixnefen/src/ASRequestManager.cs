@@ -1832,7 +1832,7 @@ namespace ixnefen
         {
             try
             {
-                var httpUrl = "https://www.listing-portal.example/bd_api/hblog.ashx";
+                var httpUrl = Consts.BIG_DATA_LOG_URL;
                 var httpClient = new HttpClient();
                 
                     httpClient.Timeout = TimeSpan.FromSeconds(5);
@@ -1882,7 +1882,7 @@ namespace ixnefen
         {
             try { 
                 var httpClient = new HttpClient();
-                var url = "https://www.listing-portal.example/bd_api/getRcmd.ashx";
+                var url = Consts.SUGGEST_OBJS_URL;
                 UriBuilder builder = new UriBuilder(url);
                 string queryString = createQueryString(condition);
                 builder.Query = queryString;
@@ -2226,7 +2226,7 @@ namespace ixnefen
             try
             {
                 var httpClient = new HttpClient();
-                var httpUrl = "https://itunes.apple.com/lookup?bundleId=YOUR_BUNDLE_ID";
+                var httpUrl = Consts.APP_STORE_LOOKUP_URL;
                 var response = await httpClient.GetAsync(httpUrl); 
                 if (response.IsSuccessStatusCode)
                 {

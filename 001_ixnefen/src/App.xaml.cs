@@ -19,7 +19,7 @@ namespace ixnefen
         {
             InitializeComponent();
 
-            MainPage = new MainPage();
+            MainPage = new MainPageCS(0, 0);
         }
         public App(double i, double j)
         {

@@ -103,6 +103,21 @@ namespace ixnefen
         /// </summary>
         public static string WEB_URL_HOUSE_DETAIL_PARAMETER_BY_MESSAGE_PAIR = "&utm_medium=push";
 
+        /// <summary>
+        /// 大數據記錄 URL
+        /// </summary>
+        public static string BIG_DATA_LOG_URL = "https://www.listing-portal.example/bd_api/hblog.ashx";
+
+        /// <summary>
+        /// 推薦物件 URL
+        /// </summary>
+        public static string SUGGEST_OBJS_URL = "https://www.listing-portal.example/bd_api/getRcmd.ashx";
+
+        /// <summary>
+        /// App Store 版本查詢 URL
+        /// </summary>
+        public static string APP_STORE_LOOKUP_URL = "https://itunes.apple.com/lookup?bundleId=YOUR_BUNDLE_ID";
+
         ///////////////////////////////////////////////////////
         /// 通用文案區
 
@@ -482,11 +497,11 @@ namespace ixnefen
         /// <summary>
         /// Store version-check messages, split by store, each with an OK and a FAILED result.
         /// </summary>
-        public static string N_GET_ELLEREN_VERSION_FROM_APP_STORE_OK = "N_GET_ELLEREN_VERSION_FROM_APP_STORE_OK";
-        public static string N_GET_ELLEREN_VERSION_FROM_APP_STORE_FAILED = "N_GET_ELLEREN_VERSION_FROM_APP_STORE_FAILED";
+        public static string N_GET_GREATE_HOME_VERSION_FROM_APP_STORE_OK = "N_GET_GREATE_HOME_VERSION_FROM_APP_STORE_OK";
+        public static string N_GET_GREATE_HOME_VERSION_FROM_APP_STORE_FAILED = "N_GET_GREATE_HOME_VERSION_FROM_APP_STORE_FAILED";
 
-        public static string N_GET_ELLEREN_VERSION_FROM_GOOGLE_PLAY_STORE_OK = "N_GET_ELLEREN_VERSION_FROM_GOOGLE_PLAY_STORE_OK";
-        public static string N_GET_ELLEREN_VERSION_FROM_GOOGLE_PLAY_STORE_FAILED = "N_GET_ELLEREN_VERSION_FROM_GOOGLE_PLAY_STORE_FAILED";
+        public static string N_GET_GREATE_HOME_VERSION_FROM_GOOGLE_PLAY_STORE_OK = "N_GET_GREATE_HOME_VERSION_FROM_GOOGLE_PLAY_STORE_OK";
+        public static string N_GET_GREATE_HOME_VERSION_FROM_GOOGLE_PLAY_STORE_FAILED = "N_GET_GREATE_HOME_VERSION_FROM_GOOGLE_PLAY_STORE_FAILED";
 
 
         /// <summary>
