@@ -4,7 +4,7 @@ using Android.Views;
 using Android.Widget;
 using Android.Content;
 using System.Json;
-using Xamarin.Forms;
+using MessagingCenter = Xamarin.Forms.MessagingCenter;
 
 namespace ixnefen.Droid
 {

@@ -879,29 +879,29 @@ namespace ixnefen.Droid
             }
             else if (type == "article")
             {
-                OpenPage(activity, 4, "", true);
+                OpenPage(activity, 5, "", true);
             }
             else if (type == "favorite")
             {
-                OpenPage(activity, 3, "", true);
+                OpenPage(activity, 4, "", true);
             }
             else if (type == "search")
             {
                 mHbObjectId = "";
-                OpenPage(activity, 7, "", true);
+                OpenPage(activity, 8, "", true);
             }
             else if (type == "user_query_area")
             {
                 string objectId = additionalData.ContainsKey("objectId") ? additionalData["objectId"].ToString() : "";
                 mHouseDetailSimilarArray = new List<ASHb>();
                 mHbObjectId = objectId;
-                OpenPage(activity, 7, "", true);
+                OpenPage(activity, 8, "", true);
             }
             else if (type == "activity")
             {
                 string activityid = additionalData.ContainsKey("activityid") ? additionalData["activityid"].ToString() : "";
                 CurPageIndex = -1;
-                OpenPage(activity, 8, activityid, true);
+                OpenPage(activity, 9, activityid, true);
             }
         }
 

@@ -13,6 +13,573 @@ namespace ixnefen.Droid {
         static Resource() {
             global::Android.Runtime.ResourceIdManager.UpdateIdValues();
         }
+
+        public partial class Attribute {
+            static Attribute() {
+                global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+            }
+            private Attribute() {}
+        }
+
+        /// <summary>
+        /// Declares boolean resources value constants.
+        /// </summary>
+        public partial class Boolean {
+            // aapt resource value: 0x7f050000
+            public const int abc_action_bar_embed_tabs = 2131034112;
+            
+            // aapt resource value: 0x7f050001
+            public const int abc_config_actionMenuItemAllCaps = 2131034113;
+            
+            // aapt resource value: 0x7f050002
+            public const int config_materialPreferenceIconSpaceReserved = 2131034114;
+            
+            // aapt resource value: 0x7f050003
+            public const int is_tablet = 2131034115;
+            
+            // aapt resource value: 0x7f050004
+            public const int mtrl_btn_textappearance_all_caps = 2131034116;
+            
+            static Boolean() {
+                global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+            }
+            
+            private Boolean() {}
+        }
+
+        /// <summary>
+        /// Declares animation resource constants.
+        /// </summary>
+        public partial class Animation {
+            // aapt resource value: 0x7f010000
+            public const int activity_down_in = 2130771968;
+            
+            // aapt resource value: 0x7f010001
+            public const int activity_down_out = 2130771969;
+            
+            // aapt resource value: 0x7f010002
+            public const int activity_up_in = 2130771970;
+            
+            // aapt resource value: 0x7f010003
+            public const int anim_alpha_in = 2130771971;
+            
+            // aapt resource value: 0x7f010004
+            public const int anim_alpha_out = 2130771972;
+            
+            // aapt resource value: 0x7f010005
+            public const int anim_close_drawer = 2130771973;
+            
+            // aapt resource value: 0x7f010006
+            public const int anim_close_list = 2130771974;
+            
+            // aapt resource value: 0x7f010007
+            public const int anim_close_sub = 2130771975;
+            
+            // aapt resource value: 0x7f010008
+            public const int anim_left_right_in = 2130771976;
+            
+            // aapt resource value: 0x7f010009
+            public const int anim_left_right_out = 2130771977;
+            
+            // aapt resource value: 0x7f01000a
+            public const int anim_open_list = 2130771978;
+            
+            // aapt resource value: 0x7f01000b
+            public const int anim_open_sub = 2130771979;
+            
+            // aapt resource value: 0x7f01000c
+            public const int anim_right_left_in = 2130771980;
+            
+            // aapt resource value: 0x7f01000d
+            public const int left_in = 2130771981;
+            
+            // aapt resource value: 0x7f01000e
+            public const int right_out = 2130771982;
+            
+            static Animation() {
+                global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+            }
+            
+            private Animation() {}
+        }
+
+        /// <summary>
+        /// Declares string-array resource constants.
+        /// </summary>
+        public partial class Array {
+            // aapt resource value: 0x7f020000
+            public const int county_names = 2130837504;
+            
+            // aapt resource value: 0x7f020001
+            public const int regions_new_taipei = 2130837505;
+            
+            // aapt resource value: 0x7f020002
+            public const int regions_taipei = 2130837506;
+            
+            static Array() {
+                global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+            }
+            
+            private Array() {}
+        }
+
+        /// <summary>
+        /// Declares color resource constants.
+        /// </summary>
+        public partial class Color {
+            // aapt resource value: 0x7f060000
+            public const int compareTransparent = 2131099648;
+            
+            // aapt resource value: 0x7f060001
+            public const int editViewBgColor = 2131099649;
+            
+            // aapt resource value: 0x7f060002
+            public const int listItemViewBgColor = 2131099650;
+            
+            static Color() {
+                global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+            }
+            
+            private Color() {}
+        }
+
+        /// <summary>
+        /// Declares dimension resource constants.
+        /// </summary>
+        public partial class Dimension {
+            static Dimension() {
+                global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+            }
+            
+            private Dimension() {}
+        }
+
+        /// <summary>
+        /// Declares drawable resource constants.
+        /// </summary>
+        public partial class Drawable {
+            // aapt resource value: 0x7f080000
+            public const int house_unknown = 2131230720;
+            
+            // aapt resource value: 0x7f080001
+            public const int ic_menu_history = 2131230721;
+            
+            // aapt resource value: 0x7f080002
+            public const int ic_menu_loan = 2131230722;
+            
+            // aapt resource value: 0x7f080003
+            public const int ic_menu_new = 2131230723;
+            
+            // aapt resource value: 0x7f080004
+            public const int ic_menu_recommand = 2131230724;
+            
+            // aapt resource value: 0x7f080005
+            public const int icon = 2131230725;
+            
+            // aapt resource value: 0x7f080006
+            public const int icon_checkbox_unselected = 2131230726;
+            
+            // aapt resource value: 0x7f080007
+            public const int icon_menu_activity_information = 2131230727;
+            
+            // aapt resource value: 0x7f080008
+            public const int icon_menu_heart = 2131230728;
+            
+            // aapt resource value: 0x7f080009
+            public const int icon_menu_local = 2131230729;
+            
+            // aapt resource value: 0x7f08000a
+            public const int icon_menu_look_house = 2131230730;
+            
+            // aapt resource value: 0x7f08000b
+            public const int icon_menu_price = 2131230731;
+            
+            // aapt resource value: 0x7f08000c
+            public const int icon_menu_rent = 2131230732;
+            
+            // aapt resource value: 0x7f08000d
+            public const int icon_menu_search = 2131230733;
+            
+            static Drawable() {
+                global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+            }
+            
+            private Drawable() {}
+        }
+
+        /// <summary>
+        /// Declares view id resource constants.
+        /// </summary>
+        public partial class Id {
+            // aapt resource value: 0x7f0b0000
+            public const int btnCompare = 2131427328;
+            
+            // aapt resource value: 0x7f0b0001
+            public const int btnFavorite = 2131427329;
+            
+            // aapt resource value: 0x7f0b0002
+            public const int btnLater = 2131427330;
+            
+            // aapt resource value: 0x7f0b0003
+            public const int btnNoRemind = 2131427331;
+            
+            // aapt resource value: 0x7f0b0004
+            public const int btnPageInTop = 2131427332;
+            
+            // aapt resource value: 0x7f0b0005
+            public const int btnQuerySubmit = 2131427333;
+            
+            // aapt resource value: 0x7f0b0006
+            public const int btnSortInTop = 2131427334;
+            
+            // aapt resource value: 0x7f0b0007
+            public const int button_close = 2131427335;
+            
+            // aapt resource value: 0x7f0b0008
+            public const int button_edit = 2131427336;
+            
+            // aapt resource value: 0x7f0b0009
+            public const int button_icon = 2131427337;
+            
+            // aapt resource value: 0x7f0b000a
+            public const int drawer_listview = 2131427338;
+            
+            // aapt resource value: 0x7f0b000b
+            public const int drawer_menu_layout = 2131427339;
+            
+            // aapt resource value: 0x7f0b000c
+            public const int drawerLayout = 2131427340;
+            
+            // aapt resource value: 0x7f0b000d
+            public const int horizontalScrollView = 2131427341;
+            
+            // aapt resource value: 0x7f0b000e
+            public const int imgBtnBack = 2131427342;
+            
+            // aapt resource value: 0x7f0b000f
+            public const int imgBtnFavorite = 2131427343;
+            
+            // aapt resource value: 0x7f0b0010
+            public const int imgBtnMap = 2131427344;
+            
+            // aapt resource value: 0x7f0b0011
+            public const int imgBtnMapInTop = 2131427345;
+            
+            // aapt resource value: 0x7f0b0012
+            public const int imgBtnMenu = 2131427346;
+            
+            // aapt resource value: 0x7f0b0013
+            public const int imgBtnQuery = 2131427347;
+            
+            // aapt resource value: 0x7f0b0014
+            public const int item_house_address = 2131427348;
+            
+            // aapt resource value: 0x7f0b0015
+            public const int item_house_favorite = 2131427349;
+            
+            // aapt resource value: 0x7f0b0016
+            public const int item_house_layout = 2131427350;
+            
+            // aapt resource value: 0x7f0b0017
+            public const int item_house_name = 2131427351;
+            
+            // aapt resource value: 0x7f0b0018
+            public const int item_house_price = 2131427352;
+            
+            // aapt resource value: 0x7f0b0019
+            public const int item_house_space = 2131427353;
+            
+            // aapt resource value: 0x7f0b001a
+            public const int item_house_thumbnail = 2131427354;
+            
+            // aapt resource value: 0x7f0b001b
+            public const int item_outmenu_badge_large = 2131427355;
+            
+            // aapt resource value: 0x7f0b001c
+            public const int item_outmenu_badge_mid = 2131427356;
+            
+            // aapt resource value: 0x7f0b001d
+            public const int item_outmenu_badge_small = 2131427357;
+            
+            // aapt resource value: 0x7f0b001e
+            public const int item_outmenu_badge_textview = 2131427358;
+            
+            // aapt resource value: 0x7f0b001f
+            public const int item_outmenu_badge_view = 2131427359;
+            
+            // aapt resource value: 0x7f0b0020
+            public const int item_outmenu_imageview = 2131427360;
+            
+            // aapt resource value: 0x7f0b0021
+            public const int item_outmenu_title_textview = 2131427361;
+            
+            // aapt resource value: 0x7f0b0022
+            public const int item_trans_address = 2131427362;
+            
+            // aapt resource value: 0x7f0b0023
+            public const int item_trans_age = 2131427363;
+            
+            // aapt resource value: 0x7f0b0024
+            public const int item_trans_date = 2131427364;
+            
+            // aapt resource value: 0x7f0b0025
+            public const int item_trans_price = 2131427365;
+            
+            // aapt resource value: 0x7f0b0026
+            public const int item_trans_space = 2131427366;
+            
+            // aapt resource value: 0x7f0b0027
+            public const int item_trans_type = 2131427367;
+            
+            // aapt resource value: 0x7f0b0028
+            public const int layout_delete = 2131427368;
+            
+            // aapt resource value: 0x7f0b0029
+            public const int layout_menu = 2131427369;
+            
+            // aapt resource value: 0x7f0b002a
+            public const int layout_scroll = 2131427370;
+            
+            // aapt resource value: 0x7f0b002b
+            public const int layout_sort = 2131427371;
+            
+            // aapt resource value: 0x7f0b002c
+            public const int layout_vertical = 2131427372;
+            
+            // aapt resource value: 0x7f0b002d
+            public const int listView = 2131427373;
+            
+            // aapt resource value: 0x7f0b002e
+            public const int listView01 = 2131427374;
+            
+            // aapt resource value: 0x7f0b002f
+            public const int listView02 = 2131427375;
+            
+            // aapt resource value: 0x7f0b0030
+            public const int listview_option = 2131427376;
+            
+            // aapt resource value: 0x7f0b0031
+            public const int listview_page = 2131427377;
+            
+            // aapt resource value: 0x7f0b0032
+            public const int listview_query = 2131427378;
+            
+            // aapt resource value: 0x7f0b0033
+            public const int listView_sort = 2131427379;
+            
+            // aapt resource value: 0x7f0b0034
+            public const int listview_sort = 2131427380;
+            
+            // aapt resource value: 0x7f0b0035
+            public const int map = 2131427381;
+            
+            // aapt resource value: 0x7f0b0036
+            public const int map_area_layout = 2131427382;
+            
+            // aapt resource value: 0x7f0b0037
+            public const int map_bar_back_button = 2131427383;
+            
+            // aapt resource value: 0x7f0b0038
+            public const int map_bar_button_group_left = 2131427384;
+            
+            // aapt resource value: 0x7f0b0039
+            public const int map_bar_button_group_right = 2131427385;
+            
+            // aapt resource value: 0x7f0b003a
+            public const int map_bar_clear_button = 2131427386;
+            
+            // aapt resource value: 0x7f0b003b
+            public const int map_bar_left_back_button = 2131427387;
+            
+            // aapt resource value: 0x7f0b003c
+            public const int map_bar_radio_button_03 = 2131427388;
+            
+            // aapt resource value: 0x7f0b003d
+            public const int map_bar_right_clear_button = 2131427389;
+            
+            // aapt resource value: 0x7f0b003e
+            public const int map_bar_title_text = 2131427390;
+            
+            // aapt resource value: 0x7f0b003f
+            public const int map_drawer_layout = 2131427391;
+            
+            // aapt resource value: 0x7f0b0040
+            public const int map_house_listview01 = 2131427392;
+            
+            // aapt resource value: 0x7f0b0041
+            public const int map_house_listview02 = 2131427393;
+            
+            // aapt resource value: 0x7f0b0042
+            public const int map_query_edit_button = 2131427394;
+            
+            // aapt resource value: 0x7f0b0043
+            public const int map_query_list_button = 2131427395;
+            
+            // aapt resource value: 0x7f0b0044
+            public const int map_textview_county = 2131427396;
+            
+            // aapt resource value: 0x7f0b0045
+            public const int map_textview_region = 2131427397;
+            
+            // aapt resource value: 0x7f0b0046
+            public const int map_transaction_listview = 2131427398;
+            
+            // aapt resource value: 0x7f0b0047
+            public const int marker1 = 2131427399;
+            
+            // aapt resource value: 0x7f0b0048
+            public const int marker2 = 2131427400;
+            
+            // aapt resource value: 0x7f0b0049
+            public const int marker_tip_green = 2131427401;
+            
+            // aapt resource value: 0x7f0b004a
+            public const int marker_tip_mark = 2131427402;
+            
+            // aapt resource value: 0x7f0b004b
+            public const int marker_tip_red = 2131427403;
+            
+            // aapt resource value: 0x7f0b004c
+            public const int marker_tip_text = 2131427404;
+            
+            // aapt resource value: 0x7f0b004d
+            public const int marker_tip_text2 = 2131427405;
+            
+            // aapt resource value: 0x7f0b004e
+            public const int menu = 2131427406;
+            
+            // aapt resource value: 0x7f0b004f
+            public const int menulistview = 2131427407;
+            
+            // aapt resource value: 0x7f0b0050
+            public const int name = 2131427408;
+            
+            // aapt resource value: 0x7f0b0051
+            public const int pageCancel = 2131427409;
+            
+            // aapt resource value: 0x7f0b0052
+            public const int pageInTopView = 2131427410;
+            
+            // aapt resource value: 0x7f0b0053
+            public const int pageView = 2131427411;
+            
+            // aapt resource value: 0x7f0b0054
+            public const int playstore_credential_picker_fragment = 2131427412;
+            
+            // aapt resource value: 0x7f0b0055
+            public const int sortCancel = 2131427413;
+            
+            // aapt resource value: 0x7f0b0056
+            public const int sortView = 2131427414;
+            
+            // aapt resource value: 0x7f0b0057
+            public const int tv = 2131427415;
+            
+            // aapt resource value: 0x7f0b0058
+            public const int tv1 = 2131427416;
+            
+            // aapt resource value: 0x7f0b0059
+            public const int txtTitle = 2131427417;
+            
+            // aapt resource value: 0x7f0b005a
+            public const int txtvwNum = 2131427418;
+            
+            // aapt resource value: 0x7f0b005b
+            public const int txtvwPageNum = 2131427419;
+            
+            // aapt resource value: 0x7f0b005c
+            public const int txtvwPrice = 2131427420;
+            
+            // aapt resource value: 0x7f0b005d
+            public const int txtvwVersionMessage = 2131427421;
+            
+            // aapt resource value: 0x7f0b005e
+            public const int webView = 2131427422;
+            
+            static Id() {
+                global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+            }
+            
+            private Id() {}
+        }
+
+        /// <summary>
+        /// Declares layout resource constants.
+        /// </summary>
+        public partial class Layout {
+            // aapt resource value: 0x7f0d0000
+            public const int activity_compare = 2131558400;
+            
+            // aapt resource value: 0x7f0d0001
+            public const int acty_hlist = 2131558401;
+            
+            // aapt resource value: 0x7f0d0002
+            public const int acty_house_detail = 2131558402;
+            
+            // aapt resource value: 0x7f0d0003
+            public const int acty_query = 2131558403;
+            
+            // aapt resource value: 0x7f0d0004
+            public const int acty_simple = 2131558404;
+            
+            // aapt resource value: 0x7f0d0005
+            public const int as_fragment_map = 2131558405;
+            
+            // aapt resource value: 0x7f0d0006
+            public const int ASMapActivity = 2131558406;
+            
+            // aapt resource value: 0x7f0d0007
+            public const int dialog_app_version = 2131558407;
+            
+            // aapt resource value: 0x7f0d0008
+            public const int listview_app_menu = 2131558408;
+            
+            // aapt resource value: 0x7f0d0009
+            public const int listview_house_item = 2131558409;
+            
+            // aapt resource value: 0x7f0d000a
+            public const int listview_transaction_item = 2131558410;
+            
+            // aapt resource value: 0x7f0d000b
+            public const int map_marker = 2131558411;
+            
+            // aapt resource value: 0x7f0d000c
+            public const int marker_view = 2131558412;
+            
+            static Layout() {
+                global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+            }
+            
+            private Layout() {}
+        }
+
+        /// <summary>
+        /// Declares string resource constants.
+        /// </summary>
+        public partial class String {
+            // aapt resource value: 0x7f110000
+            public const int app_name = 2131820544;
+            
+            static String() {
+                global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+            }
+            
+            private String() {}
+        }
+
+        /// <summary>
+        /// Declares style resource constants.
+        /// </summary>
+        public partial class Style {
+            // aapt resource value: 0x7f120000
+            public const int AppVersionDialog = 2131886080;
+            
+            static Style() {
+                global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+            }
+            
+            private Style() {}
+        }
     }
 }
 #pragma warning restore 1591

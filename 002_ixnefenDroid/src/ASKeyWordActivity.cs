@@ -1,0 +1,18 @@
+using Android.App;
+using Android.Content.PM;
+using Android.OS;
+using Android.Widget;
+
+namespace ixnefen.Droid
+{
+    [Activity(Label = "ASKeyWordActivity", ScreenOrientation = ScreenOrientation.Portrait)]
+    public class ASKeyWordActivity : Activity
+    {
+        protected override void OnCreate(Bundle savedInstanceState)
+        {
+            base.OnCreate(savedInstanceState);
+            SetContentView(Resource.Layout.acty_simple);
+            FindViewById<TextView>(Resource.Id.txtTitle).Text = Intent.GetStringExtra("now_page");
+        }
+    }
+}
