@@ -51,6 +51,8 @@ namespace ixnefen
             var objectElements = objectsElements.Elements("object");
 
 
+            var houses = new StackLayout();
+            Content = new ScrollView { Content = houses };
             foreach (var objectElement in objectElements)
             {
                 {
@@ -116,9 +118,9 @@ namespace ixnefen
                             latitude_Label
                         }
                     };
-                    // Content is replaced on every pass, so only the last object's layout stays on
-                    // the page. When no objects come back, the page keeps no content.
-                    Content = stackLayout;
+                    // Each object's layout is added to the page's scrolling list, so every house
+                    // is shown. When no objects come back, the list stays empty.
+                    houses.Children.Add(stackLayout);
                 }
 
             }

@@ -14,11 +14,13 @@ namespace ixnefen
 
         //宣告與雲端溝通
         HttpClient client;// Http 連線物件
+        double lat, lon;
 
         public MainPageCS(double i, double j)
         {
             
             client = new HttpClient();
+            lat = i; lon = j;
 
             masterPage = new MasterPageCS();
             Flyout = masterPage;
@@ -41,9 +43,9 @@ namespace ixnefen
             var item = e.SelectedItem as MasterPageItem;
             if (item != null)
             {
-                // TargetType must name a Page type with a public parameterless constructor, so a
-                // page needing coordinates cannot be opened from the menu.
-                Detail = new NavigationPage((Page)System.Activator.CreateInstance(item.TargetType))
+                // MapPage opens at the position this page was given; any other TargetType must
+                // name a Page type with a public parameterless constructor.
+                Detail = new NavigationPage(item.TargetType == typeof(MapPage) ? new MapPage(lat, lon) : (Page)System.Activator.CreateInstance(item.TargetType))
                 {
                     BarBackgroundColor = Color.FromRgb(117, 183, 36),
                     BarTextColor = Color.White,

@@ -97,7 +97,7 @@ namespace ixnefen
         }
         public void getmapob(double i, double j)
         {
-            ASRequestManager.Instance().GetHouseList();
+            new Worker { map = map }.DoWork(i, j);
 
 
         }
