@@ -21,6 +21,7 @@ using Math=System.Math;
 using Thread=System.Threading.Thread;
 using GoogleMapOptions=Android.Gms.Maps.GoogleMapOptions;
 using Circle=Android.Gms.Maps.Model.Circle;
+using Activity=Android.App.Activity;
 
 namespace ixnefen.Droid
 {

@@ -26,7 +26,7 @@ namespace ixnefen.Droid
         private const string F_AREA = "坪數";
 
         private static readonly string[] PRICE_RANGES = { "不拘", "0~500", "500~1000", "1000~2000", "2000~不拘" };
-        private static readonly string[] RENT_RANGES = { "不拘", "0~10000", "10000~20000", "20000~40000", "40000~不拘" };
+        private static readonly string[] RENT_RANGES = { "不拘", "0~1", "1~2", "2~4", "4~不拘" };
         private static readonly string[] AREA_RANGES = { "不拘", "0~20", "20~40", "40~60", "60~不拘" };
 
         private string mQueryName;

@@ -1,0 +1,13 @@
+#!/usr/bin/env bash
+# Starts the Android app on the stand-in Android (stubs/Android, run by stubs/DroidRunner) after
+# the stand-in server (stubs/server). Usage: ./run-android.sh; then type one input line at a time
+# (screen, tap ID, item ID N, dialog TEXT, back, location LAT LON, camera LAT LON ZOOM, marker N).
+set -euo pipefail
+cd "$(dirname "$0")"
+. stubs/server/ensure-running.sh
+runner=stubs/DroidRunner/bin/Debug/net10.0/DroidRunner.dll
+if stale "$runner" stubs/DroidRunner stubs/Android 002_ixnefenDroid 001_ixnefen stubs/Xamarin.Forms.Maps stubs/settings Directory.Build.props; then
+    dotnet build -v q stubs/DroidRunner >&2
+fi
+ensure_server
+dotnet "$runner" "$@"
