@@ -12,14 +12,13 @@ using Android.Views;
 
 namespace Android.App
 {
-    public enum Result { Canceled = 0, FirstUser = 1, Ok = -1 }
+    public enum Result { Canceled = 0, Ok = -1 }
 
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class ApplicationAttribute : Attribute
     {
         public string Label { get; set; }
         public string Icon { get; set; }
-        public string Theme { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.Class)]
@@ -27,7 +26,6 @@ namespace Android.App
     {
         public string Label { get; set; }
         public string Icon { get; set; }
-        public string Theme { get; set; }
         public bool MainLauncher { get; set; }
         public ScreenOrientation ScreenOrientation { get; set; }
     }
@@ -272,7 +270,7 @@ namespace Android.App
 
     public class AlertDialog : Dialog
     {
-        public const int ButtonPositive = -1, ButtonNegative = -2, ButtonNeutral = -3;
+        public const int ButtonPositive = -1, ButtonNegative = -2;
 
         internal readonly SortedDictionary<int, Tuple<string, EventHandler<DialogClickEventArgs>>> Buttons =
             new SortedDictionary<int, Tuple<string, EventHandler<DialogClickEventArgs>>>();
@@ -286,7 +284,6 @@ namespace Android.App
         public void SetMessage(string message) { Message = message; }
         public void SetButton(string text, EventHandler<DialogClickEventArgs> handler) { Buttons[ButtonPositive] = Tuple.Create(text, handler); }
         public void SetButton2(string text, EventHandler<DialogClickEventArgs> handler) { Buttons[ButtonNegative] = Tuple.Create(text, handler); }
-        public void SetButton3(string text, EventHandler<DialogClickEventArgs> handler) { Buttons[ButtonNeutral] = Tuple.Create(text, handler); }
 
         /// <summary>Stand-in: the user presses the button with this text; its handler runs, then the dialog closes.</summary>
         public bool Press(string text)

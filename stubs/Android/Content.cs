@@ -43,7 +43,6 @@ namespace Android.Content
         public Resources Resources { get { return Resources.Instance; } }
         public string PackageName { get { return AndroidHost.PackageName; } }
         public PackageManager PackageManager { get { return new PackageManager(); } }
-        public Context ApplicationContext { get { return AndroidHost.App; } }
 
         public void StartActivity(Intent intent) { AndroidHost.StartActivity(this, intent, -1); }
     }
@@ -69,7 +68,7 @@ namespace Android.Content
     [Flags]
     public enum ActivityFlags
     {
-        SingleTop = 0x20000000, NewTask = 0x10000000, ClearTop = 0x04000000, NoAnimation = 0x00010000, ClearTask = 0x00008000
+        NewTask = 0x10000000, NoAnimation = 0x00010000, ClearTask = 0x00008000
     }
 
     public enum FileCreationMode { Private = 0, Append = 0x8000 }
@@ -96,15 +95,10 @@ namespace Android.Content
         public Intent PutExtra(string name, string value) { extras[name] = value; return this; }
         public Intent PutExtra(string name, bool value) { extras[name] = value; return this; }
         public Intent PutExtra(string name, int value) { extras[name] = value; return this; }
-        public Intent PutExtra(string name, long value) { extras[name] = value; return this; }
-        public Intent PutExtra(string name, double value) { extras[name] = value; return this; }
 
-        public bool HasExtra(string name) { return extras.ContainsKey(name); }
         public string GetStringExtra(string name) { return Get(name, (string)null); }
         public bool GetBooleanExtra(string name, bool defaultValue) { return Get(name, defaultValue); }
         public int GetIntExtra(string name, int defaultValue) { return Get(name, defaultValue); }
-        public long GetLongExtra(string name, long defaultValue) { return Get(name, defaultValue); }
-        public double GetDoubleExtra(string name, double defaultValue) { return Get(name, defaultValue); }
 
         T Get<T>(string name, T defaultValue)
         {
@@ -122,7 +116,6 @@ namespace Android.Content
     {
         string GetString(string key, string defValue);
         bool GetBoolean(string key, bool defValue);
-        int GetInt(string key, int defValue);
         ISharedPreferencesEditor Edit();
     }
 
@@ -130,8 +123,6 @@ namespace Android.Content
     {
         ISharedPreferencesEditor PutString(string key, string value);
         ISharedPreferencesEditor PutBoolean(string key, bool value);
-        ISharedPreferencesEditor PutInt(string key, int value);
-        ISharedPreferencesEditor Remove(string key);
         void Apply();
         bool Commit();
     }
@@ -181,7 +172,6 @@ namespace Android.Content
 
         public string GetString(string key, string defValue) { return Get(key, defValue); }
         public bool GetBoolean(string key, bool defValue) { return Get(key, defValue); }
-        public int GetInt(string key, int defValue) { return Get(key, defValue); }
         public ISharedPreferencesEditor Edit() { return new Editor(this); }
 
         sealed class Editor : Java.Lang.Object, ISharedPreferencesEditor
@@ -199,8 +189,6 @@ namespace Android.Content
 
             public ISharedPreferencesEditor PutString(string key, string value) { return Put(key, value); }
             public ISharedPreferencesEditor PutBoolean(string key, bool value) { return Put(key, value); }
-            public ISharedPreferencesEditor PutInt(string key, int value) { return Put(key, value); }
-            public ISharedPreferencesEditor Remove(string key) { return Put(key, null); }
             public void Apply() { Commit(); }
 
             public bool Commit()

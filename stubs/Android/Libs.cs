@@ -44,7 +44,7 @@ namespace AndroidX.DrawerLayout.Widget
     /// <summary>The first child is the content; the others are drawers, seen only while open.</summary>
     public class DrawerLayout : ViewGroup
     {
-        public const int LockModeUnlocked = 0, LockModeLockedClosed = 1, LockModeLockedOpen = 2;
+        public const int LockModeLockedClosed = 1;
 
         public DrawerLayout(Context context) : base(context) { }
 

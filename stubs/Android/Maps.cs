@@ -207,7 +207,6 @@ namespace Android.Gms.Maps
         {
             public MarkerClickEventArgs(Marker marker) { Marker = marker; }
             public Marker Marker { get; }
-            public bool Handled { get; set; } = true;
         }
 
         public class MapClickEventArgs : EventArgs

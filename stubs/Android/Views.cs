@@ -139,7 +139,6 @@ namespace Android.Views
         public ViewGroup(Context context) : base(context) { }
 
         public override IEnumerable<View> Children { get { return children; } }
-        public int ChildCount { get { return children.Count; } }
         public View GetChildAt(int index) { return index >= 0 && index < children.Count ? children[index] : null; }
 
         public void AddView(View child) { AddView(child, child.LayoutParameters); }
@@ -174,7 +173,7 @@ namespace Android.Views
 
         public class LayoutParams : Java.Lang.Object
         {
-            public const int MatchParent = -1, FillParent = -1, WrapContent = -2;
+            public const int WrapContent = -2;
 
             public LayoutParams(int width, int height) { Width = width; Height = height; }
 
@@ -248,7 +247,6 @@ namespace Android.Views
                 if (v is TextView)
                 {
                     ((TextView)v).Text = AndroidHost.Text(Attr(e, "text"));
-                    ((TextView)v).Hint = AndroidHost.Text(Attr(e, "hint"));
                 }
                 if (v is ImageView && Attr(e, "src") != null) ((ImageView)v).SetImage(RefName(Attr(e, "src")));
                 if (v is LinearLayout && Attr(e, "orientation") == "vertical") ((LinearLayout)v).Orientation = Orientation.Vertical;
@@ -279,7 +277,6 @@ namespace Android.Views
             {
                 case "View": return new View(Context);
                 case "TextView": return new TextView(Context);
-                case "EditText": return new EditText(Context);
                 case "Button": return new Button(Context);
                 case "ImageView": return new ImageView(Context);
                 case "ImageButton": return new ImageButton(Context);

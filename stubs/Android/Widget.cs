@@ -15,7 +15,7 @@ namespace Android.Widget
 
     public enum ScrollState { Idle = 0, TouchScroll = 1, Fling = 2 }
 
-    public enum ToastLength { Short = 0, Long = 1 }
+    public enum ToastLength { Short = 0 }
 
     public enum LayoutRules { AlignParentBottom = 12, CenterInParent = 13, CenterHorizontal = 14, CenterVertical = 15 }
 
@@ -26,7 +26,6 @@ namespace Android.Widget
         public TextView(Context context) : base(context) { }
 
         public string Text { get { return text; } set { text = value ?? ""; } }
-        public string Hint { get; set; }
         public GravityFlags Gravity { get; set; }
         public float TextSize { get; set; } = 14;
         public Color TextColor { get; private set; }
@@ -39,11 +38,6 @@ namespace Android.Widget
             width = Dp(TextSize * 0.6f * Math.Max(1, lines.Max(l => l.Length)) + 8);
             height = Dp(TextSize * 1.3f * lines.Length + 8);
         }
-    }
-
-    public class EditText : TextView
-    {
-        public EditText(Context context) : base(context) { }
     }
 
     public class Button : TextView
