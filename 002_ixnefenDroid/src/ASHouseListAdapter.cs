@@ -9,45 +9,16 @@ namespace ixnefen.Droid
     /// Rows of houses for sale or rent: thumbnail, name, price, floor space, layout, address and
     /// whether the house is a favourite.
     /// </summary>
-    public class ASHouseListAdapter : BaseAdapter
+    public class ASHouseListAdapter : ASHbListAdapter
     {
-        protected Activity mContext;
-        private List<ASHb> mList;
-        private LayoutInflater mInflater;
+        private Activity mContext;
 
         public string prev_page;
         public string now_page;
 
-        public ASHouseListAdapter(Activity context, List<ASHb> list) : base()
+        public ASHouseListAdapter(Activity context, List<ASHb> list) : base(context, list)
         {
             mContext = context;
-            mList = list ?? new List<ASHb>();
-            mInflater = LayoutInflater.From(context);
-        }
-
-        public List<ASHb> GetList()
-        {
-            return mList;
-        }
-
-        public void SetList(List<ASHb> list)
-        {
-            mList = list ?? new List<ASHb>();
-        }
-
-        public override int Count
-        {
-            get { return mList.Count; }
-        }
-
-        public override Java.Lang.Object GetItem(int position)
-        {
-            return mList[position].uid;
-        }
-
-        public override long GetItemId(int position)
-        {
-            return position;
         }
 
         public override View GetView(int position, View convertView, ViewGroup parent)
@@ -56,7 +27,7 @@ namespace ixnefen.Droid
             {
                 convertView = mInflater.Inflate(Resource.Layout.listview_house_item, null);
             }
-            ASHbHouse house = mList[position] as ASHbHouse;
+            ASHbHouse house = GetList()[position] as ASHbHouse;
             convertView.FindViewById<TextView>(Resource.Id.item_house_name).Text = house.name;
             convertView.FindViewById<TextView>(Resource.Id.item_house_price).Text = house.totalPrice;
             convertView.FindViewById<TextView>(Resource.Id.item_house_space).Text = house.floorSpace + "坪";

@@ -8,35 +8,10 @@ namespace ixnefen.Droid
     /// <summary>
     /// Rows of recorded sales: address, price, floor space, building type, age and month.
     /// </summary>
-    public class ASMapTransactionAdapter : BaseAdapter
+    public class ASMapTransactionAdapter : ASHbListAdapter
     {
-        private List<ASHb> mList;
-        private LayoutInflater mInflater;
-
-        public ASMapTransactionAdapter(Activity context, List<ASHb> list) : base()
+        public ASMapTransactionAdapter(Activity context, List<ASHb> list) : base(context, list)
         {
-            mList = list ?? new List<ASHb>();
-            mInflater = LayoutInflater.From(context);
-        }
-
-        public void SetList(List<ASHb> list)
-        {
-            mList = list ?? new List<ASHb>();
-        }
-
-        public override int Count
-        {
-            get { return mList.Count; }
-        }
-
-        public override Java.Lang.Object GetItem(int position)
-        {
-            return mList[position].uid;
-        }
-
-        public override long GetItemId(int position)
-        {
-            return position;
         }
 
         public override View GetView(int position, View convertView, ViewGroup parent)
@@ -45,7 +20,7 @@ namespace ixnefen.Droid
             {
                 convertView = mInflater.Inflate(Resource.Layout.listview_transaction_item, null);
             }
-            ASTransaction transaction = mList[position] as ASTransaction;
+            ASTransaction transaction = GetList()[position] as ASTransaction;
             convertView.FindViewById<TextView>(Resource.Id.item_trans_address).Text = transaction.address;
             convertView.FindViewById<TextView>(Resource.Id.item_trans_price).Text = transaction.price;
             convertView.FindViewById<TextView>(Resource.Id.item_trans_space).Text = transaction.floorSpace;
