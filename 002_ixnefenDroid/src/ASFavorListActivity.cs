@@ -12,16 +12,13 @@ namespace ixnefen.Droid
     /// 我的最愛: the saved favourites; a row opens the house detail.
     /// </summary>
     [Activity(Label = "ASFavorListActivity", ScreenOrientation = ScreenOrientation.Portrait)]
-    public class ASFavorListActivity : Activity
+    public class ASFavorListActivity : ASMenuPageActivity
     {
         private ASHouseListAdapter mAdapter;
 
         protected override void OnCreate(Bundle savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
-            SetContentView(Resource.Layout.acty_simple);
-            FindViewById<TextView>(Resource.Id.txtTitle).Text = Intent.GetStringExtra("now_page");
-
             mAdapter = new ASHouseListAdapter(this, null);
             ListView listView = FindViewById<ListView>(Resource.Id.listView);
             listView.Visibility = ViewStates.Visible;

@@ -11,14 +11,11 @@ namespace ixnefen.Droid
     /// 看屋小工具: the house-viewing tools; 比較列表 opens the compare list.
     /// </summary>
     [Activity(Label = "ASToolActivity", ScreenOrientation = ScreenOrientation.Portrait)]
-    public class ASToolActivity : Activity
+    public class ASToolActivity : ASMenuPageActivity
     {
         protected override void OnCreate(Bundle savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
-            SetContentView(Resource.Layout.acty_simple);
-            FindViewById<TextView>(Resource.Id.txtTitle).Text = Intent.GetStringExtra("now_page");
-
             ListView listView = FindViewById<ListView>(Resource.Id.listView);
             listView.Visibility = ViewStates.Visible;
             listView.Adapter = new ArrayAdapter<string>(this, Android.Resource.Layout.SimpleListItem1, new string[] { Consts.kGaScreenToolCompare });
