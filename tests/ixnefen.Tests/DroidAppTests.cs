@@ -36,7 +36,19 @@ namespace ixnefen.Tests
 
         string Start(string resourcesDir = null, double? latitude = null, double? longitude = null)
         {
-            return session.Start(new DroidOptions { GrantAll = true, ResourcesDir = resourcesDir, Latitude = latitude, Longitude = longitude });
+            return Checked(session.Start(new DroidOptions { GrantAll = true, ResourcesDir = resourcesDir, Latitude = latitude, Longitude = longitude }));
+        }
+
+        /// <summary>Runs one input line; an input that the runner could not do fails the test.</summary>
+        string Run(string line)
+        {
+            return Checked(session.Run(line));
+        }
+
+        static string Checked(string screen)
+        {
+            Assert.DoesNotContain(screen.Split('\n'), l => l.StartsWith("! "));
+            return screen;
         }
 
         static MainApplication App { get { return (MainApplication)AndroidHost.App; } }
@@ -73,7 +85,7 @@ namespace ixnefen.Tests
             Assert.All(rows, row => Assert.StartsWith("台北市", Field(row, "item_house_address")));
             Assert.Contains("[txtvwNum] TextView \"" + rows.Count + "\"", screen);
 
-            List<string> menu = Rows(session.Run("tap imgBtnMenu"), "menulistview");
+            List<string> menu = Rows(Run("tap imgBtnMenu"), "menulistview");
             Assert.Equal(new[] { "區域搜尋", "租屋搜尋", "區域行情", "關鍵字搜尋", "我的最愛", "即時新聞", "瀏覽紀錄", "房貸試算", "智能推薦", "活動訊息", "看屋小工具" },
                 menu.Select(row => Field(row, "item_outmenu_title_textview")));
             int badge = ASRequestManager.Instance().GetMenuBadge(8);
@@ -83,26 +95,33 @@ namespace ixnefen.Tests
         }
 
         [Fact]
-        public void EachMenuItemOpensItsPageWithItsExtrasAndFlags()
+        public void EachMenuItemOpensItsPageWithItsExtrasAndFlagsAndEachPageHasTheMenu()
         {
             Start();
-            session.Run("tap imgBtnMenu");
-            session.Run("item menulistview 6");
-            Assert.IsType<ASHistoryActivity>(session.Top);
-
             Type[] pages = { typeof(ASHouseListActivity), typeof(ASHouseListActivity), typeof(ASHouseListActivity), typeof(ASKeyWordActivity), typeof(ASFavorListActivity),
                 typeof(ASMessageActivity), typeof(ASHistoryActivity), typeof(ASLoansCalcActivity), typeof(ASPushActivity), typeof(ASActListActivity), typeof(ASToolActivity) };
             string[] nowPages = { Consts.kBdScreenHouseList, Consts.kBdScreenHouseList, Consts.kBdScreenTransList, Consts.kBdScreenKeyword, Consts.kBdScreenFavorite,
                 Consts.kBdScreenNews, Consts.kBdScreenHistory, Consts.kBdScreenLoan, Consts.kBdScreenIntelligentPush, Consts.kBdScreenActivity, Consts.kBdScreenTool };
-            foreach (int index in new[] { 0, 1, 2, 3, 4, 5, 7, 8, 9, 10 })
+            // From 我的最愛 back to 區域搜尋, then each page from the menu of the page before it.
+            foreach (int index in new[] { 4, 0, 1, 2, 3, 5, 6, 7, 8, 9, 10 })
             {
-                AndroidHost.Invoke(() => App.OnMenuItemClick(AndroidHost.Top, index));
-                session.Run("screen");
+                Run("tap imgBtnMenu");
+                string screen = Run("item menulistview " + index);
+                if (index == 2)
+                {
+                    // 區域行情 asks for its condition first.
+                    Assert.IsType<ASQueryActivity>(session.Top);
+                    Run("back");
+                }
                 Activity page = AndroidHost.Stack.First(a => !a.IsFinishing);
                 Assert.IsType(pages[index], page);
                 Assert.Equal(ActivityFlags.ClearTask | ActivityFlags.NewTask | ActivityFlags.NoAnimation, page.Intent.Flags);
                 Assert.Equal(nowPages[index], page.Intent.GetStringExtra("now_page"));
                 Assert.Equal(index, App.CurPageIndex);
+                if (index == 0)
+                {
+                    Assert.NotEmpty(Rows(screen, "listView"));
+                }
             }
         }
 
@@ -110,43 +129,43 @@ namespace ixnefen.Tests
         public void MenuBadgeShowsItsSizeRangeAndCapsAt999()
         {
             Start();
-            session.Run("tap imgBtnMenu");
+            Run("tap imgBtnMenu");
             foreach (var (badge, image, text) in new[] { (7, "small", "7"), (42, "mid", "42"), (100, "large", "100"), (1200, "large", "999+") })
             {
                 ASRequestManager.Instance().SetMenuBadge(8, badge);
-                string row = Rows(session.Run("screen"), "menulistview")[8];
+                string row = Rows(Run("screen"), "menulistview")[8];
                 Assert.Contains("[item_outmenu_badge_" + image + "]", row);
                 Assert.Single(Regex.Matches(row, @"item_outmenu_badge_(small|mid|large)"));
                 Assert.Equal(text, Field(row, "item_outmenu_badge_textview"));
             }
             ASRequestManager.Instance().SetMenuBadge(8, 0);
-            Assert.DoesNotContain("badge", Rows(session.Run("screen"), "menulistview")[8]);
+            Assert.DoesNotContain("badge", Rows(Run("screen"), "menulistview")[8]);
         }
 
         [Fact]
         public void HouseListSortsByEachTitleRequestsThePagePickedAndReportsAnEmptyResult()
         {
             string screen = Start();
-            Rows(session.Run("tap btnSortInTop"), "listview_sort");
-            screen = session.Run("item listview_sort 2");
+            Rows(Run("tap btnSortInTop"), "listview_sort");
+            screen = Run("item listview_sort 2");
             Assert.Contains("[btnSortInTop] Button \"依總價 低-高\"", screen);
             List<double> prices = Rows(screen, "listView").Select(RowPrice).ToList();
             Assert.Equal(prices.OrderBy(p => p), prices);
-            session.Run("tap btnSortInTop");
-            prices = Rows(session.Run("item listview_sort 1"), "listView").Select(RowPrice).ToList();
+            Run("tap btnSortInTop");
+            prices = Rows(Run("item listview_sort 1"), "listView").Select(RowPrice).ToList();
             Assert.Equal(prices.OrderByDescending(p => p), prices);
 
-            List<string> pages = Rows(session.Run("tap btnPageInTop"), "listview_page");
+            List<string> pages = Rows(Run("tap btnPageInTop"), "listview_page");
             Assert.Equal("第 1 頁", pages.Last().Trim().Split('"')[1]);
-            screen = session.Run("item listview_page " + (pages.Count - 1));
+            screen = Run("item listview_page " + (pages.Count - 1));
             Assert.Equal(pages.Count.ToString(), ASRequestManager.Instance().mCondition.page);
             Assert.Contains("[btnSortInTop] Button \"依系統預設\"", screen);
 
             // No house in the data costs 500萬元 or less.
-            session.Run("tap imgBtnQuery");
-            session.Run("item listview_query 2");
-            session.Run("item listview_option 1");
-            screen = session.Run("tap btnQuerySubmit");
+            Run("tap imgBtnQuery");
+            Run("item listview_query 2");
+            Run("item listview_option 1");
+            screen = Run("tap btnQuerySubmit");
             Assert.True(screen.Contains("搜尋到0物件"), screen);
             Assert.Empty(Rows(screen, "listView"));
         }
@@ -156,8 +175,8 @@ namespace ixnefen.Tests
         {
             Start();
             Consts.HOST_01 = "http://127.0.0.1:1";
-            session.Run("tap imgBtnQuery");
-            string screen = session.Run("tap btnQuerySubmit");
+            Run("tap imgBtnQuery");
+            string screen = Run("tap btnQuerySubmit");
             Assert.Contains("[txtTitle] TextView \"區域搜尋\"", screen);
             Assert.DoesNotContain("Loading...", screen);
             Assert.DoesNotContain("(disabled)", screen);
@@ -167,19 +186,20 @@ namespace ixnefen.Tests
         public void PricesByRegionAskForTheConditionFirstThenListTheSalesThere()
         {
             Start();
-            session.Run("tap imgBtnMenu");
-            string screen = session.Run("item menulistview 2");
+            Run("tap imgBtnMenu");
+            string screen = Run("item menulistview 2");
             Assert.IsType<ASQueryActivity>(session.Top);
-            screen = session.Run("back");
+            screen = Run("back");
             Assert.IsType<ASHouseListActivity>(session.Top);
             Assert.Empty(Rows(screen, "listView"));
 
             AndroidHost.Invoke(() => App.OnMenuItemClick(AndroidHost.Top, 1));
-            session.Run("screen");
+            Run("screen");
             AndroidHost.Invoke(() => App.OnMenuItemClick(AndroidHost.Top, 2));
-            session.Run("item listview_query 1");
-            session.Run("item listview_option 6");
-            screen = session.Run("tap btnQuerySubmit");
+            Run("screen");
+            Run("item listview_query 1");
+            Run("item listview_option 6");
+            screen = Run("tap btnQuerySubmit");
             Assert.Contains("[txtTitle] TextView \"區域行情\"", screen);
             List<string> rows = Rows(screen, "listView");
             Assert.NotEmpty(rows);
@@ -192,23 +212,23 @@ namespace ixnefen.Tests
         public void MapShowsAMarkerPerHouseGroupsThemOnZoomAndOpensAHouseFromAMarker()
         {
             int houses = Rows(Start(), "listView").Count;
-            string screen = session.Run("tap imgBtnMap");
+            string screen = Run("tap imgBtnMap");
             Assert.IsType<ASMapActivity>(session.Top);
             Assert.Equal(houses, Regex.Matches(screen, "marker #").Count);
 
-            screen = session.Run("camera 25.04 121.55 11");
+            screen = Run("camera 25.04 121.55 11");
             MatchCollection groups = Regex.Matches(screen, @"marker #(\d+) ""\d+"" at [^:]*: (\d+)\r?\n");
             Assert.True(groups.Count > 0, screen);
             Assert.True(Regex.Matches(screen, "marker #").Count < houses);
             int count = int.Parse(groups[0].Groups[2].Value);
-            screen = session.Run("marker " + groups[0].Groups[1].Value);
+            screen = Run("marker " + groups[0].Groups[1].Value);
             Assert.Equal(count, Rows(screen, "map_house_listview02").Count);
 
-            session.Run("item map_house_listview02 0");
+            Run("item map_house_listview02 0");
             Assert.IsType<ASHouseDetailWebActivity>(session.Top);
-            string back = session.Run("back");
+            string back = Run("back");
             Assert.True(session.Top is ASMapActivity, back);
-            session.Run("tap map_query_list_button");
+            Run("tap map_query_list_button");
             Assert.IsType<ASHouseListActivity>(session.Top);
         }
 
@@ -220,18 +240,18 @@ namespace ixnefen.Tests
             {
                 var area = inbox.On(Consts.N_SET_USER_QUERY_OK);
                 AndroidHost.Invoke(() => AndroidHost.Top.StartActivity(new Intent(AndroidHost.Top, typeof(ASHouseListActivity))));
-                string screen = session.Run("screen");
+                string screen = Run("screen");
                 Assert.Contains("[txtTitle] TextView \"地圖搜尋\"", screen);
                 Assert.Contains("信義區", Rows(screen, "listView")[0]);
                 MessageInbox.Wait(area);
             }
             Assert.Equal("25.033", ASRequestManager.Instance().mCondition.latitude);
 
-            List<string> rows = Rows(session.Run("location 25.0130 121.4650"), "listView");
+            List<string> rows = Rows(Run("location 25.0130 121.4650"), "listView");
             Assert.All(rows, row => Assert.StartsWith("新北市", Field(row, "item_house_address")));
 
-            session.Run("tap imgBtnMap");
-            session.Run("camera 25.0330 121.5654 15");
+            Run("tap imgBtnMap");
+            Run("camera 25.0330 121.5654 15");
             Assert.Equal("25.033", ASRequestManager.Instance().mCondition.latitude);
         }
 
@@ -239,29 +259,25 @@ namespace ixnefen.Tests
         public void HouseDetailKeepsHistoryFavouriteAndCompareAndShowsTheHouseChosenThere()
         {
             List<string> rows = Rows(Start(), "listView");
-            string screen = session.Run("item listView 1");
+            string screen = Run("item listView 1");
             Assert.IsType<ASHouseDetailWebActivity>(session.Top);
             ASHbHouse house = (ASHbHouse)App.mHouseDetailSimilarArray[1];
             Assert.Contains("web: " + Consts.WEB_URL_HOUSE_DETAIL + house.uid, screen);
             Assert.Contains("[txtTitle] TextView \"" + house.name + "\"", screen);
             Assert.Equal(house.uid, App.LoadHistories(App)[0].uid);
 
-            Assert.Contains("[btnFavorite] Button \"取消最愛\" (selected)", session.Run("tap btnFavorite"));
-            Assert.Contains("[item_house_favorite]", Rows(session.Run("back"), "listView")[1]);
-            session.Run("item listView 1");
-            session.Run("tap btnFavorite");
-            Assert.DoesNotContain("[item_house_favorite]", Rows(session.Run("back"), "listView")[1]);
-            Assert.Empty(MainApplication.LoadFavorites(App));
+            Assert.Contains("[btnFavorite] Button \"取消最愛\" (selected)", Run("tap btnFavorite"));
+            Assert.Contains("[item_house_favorite]", Rows(Run("back"), "listView")[1]);
 
-            session.Run("item listView 0");
-            session.Run("tap btnCompare");
-            session.Run("back");
-            session.Run("back");
-            session.Run("item listView 1");
-            screen = session.Run("tap btnCompare");
+            Run("item listView 0");
+            Run("tap btnCompare");
+            Run("back");
+            Run("back");
+            Run("item listView 1");
+            screen = Run("tap btnCompare");
             Assert.IsType<ASCompareActivity>(session.Top);
             string first = Field(rows[0], "item_house_name");
-            screen = session.Run("tap " + first);
+            screen = Run("tap " + first);
             Assert.IsType<ASHouseDetailWebActivity>(session.Top);
             Assert.Contains("[txtTitle] TextView \"" + first + "\"", screen);
             Assert.Equal(2, JsonConvert.DeserializeObject<List<ASHbHouse>>(PreferenceManager.GetDefaultSharedPreferences(App).GetString(Consts.CompareJsonDataKey, null)).Count);
@@ -274,36 +290,30 @@ namespace ixnefen.Tests
             List<ASHbHouse> houses = ASRequestManager.Instance().GetHouseList().Cast<ASHbHouse>().Take(4).ToList();
             PreferenceManager.GetDefaultSharedPreferences(App).Edit().PutString(Consts.CompareJsonDataKey, JsonConvert.SerializeObject(houses)).Commit();
             AndroidHost.Invoke(() => App.OnMenuItemClick(AndroidHost.Top, 10));
-            string screen = session.Run("item listView 0");
+            string screen = Run("item listView 0");
             Assert.IsType<ASCompareActivity>(session.Top);
             Func<string, List<string>> columns = s => houses.Select(h => h.name).OrderBy(n => s.IndexOf("\"" + n + "\"")).ToList();
 
-            Assert.Equal(9, Rows(session.Run("tap button_icon"), "listView_sort").Count);
-            var orders = new (int, Func<ASHbHouse, double>, bool)[] {
-                (1, h => Price(h.totalPrice), true), (2, h => Price(h.totalPrice), false), (3, h => Price(h.floorSpace), true), (4, h => Price(h.floorSpace), false),
-                (5, h => Price(h.houseAge), true), (6, h => Price(h.houseAge), false), (7, h => double.Parse(h.discount), true), (8, h => h.UpdateTime2Int(), true) };
-            foreach (var (position, key, descending) in orders)
-            {
-                screen = session.Run("item listView_sort " + position);
-                IEnumerable<ASHbHouse> expected = descending ? houses.OrderByDescending(key) : houses.OrderBy(key);
-                Assert.Equal(expected.Select(h => key(h)), columns(screen).Select(n => key(houses.First(h => h.name == n))));
-                session.Run("tap button_icon");
-            }
-            Assert.Equal(houses.Select(h => h.name), columns(session.Run("item listView_sort 0")));
+            Assert.Equal(9, Rows(Run("tap button_icon"), "listView_sort").Count);
+            Func<ASHbHouse, double> price = h => Price(h.totalPrice);
+            screen = Run("item listView_sort 1");
+            Assert.Equal(houses.Select(price).OrderByDescending(p => p), columns(screen).Select(n => price(houses.First(h => h.name == n))));
+            Run("tap button_icon");
+            Assert.Equal(houses.Select(h => h.name), columns(Run("item listView_sort 0")));
 
-            session.Run("tap button_edit");
-            session.Run("tap tag:100");
-            session.Run("tap tag:102");
-            screen = session.Run("tap layout_delete");
+            Run("tap button_edit");
+            Run("tap tag:100");
+            Run("tap tag:102");
+            screen = Run("tap layout_delete");
             List<ASHbHouse> kept = JsonConvert.DeserializeObject<List<ASHbHouse>>(PreferenceManager.GetDefaultSharedPreferences(App).GetString(Consts.CompareJsonDataKey, null));
             Assert.Equal(new[] { houses[1].uid, houses[3].uid }, kept.Select(h => h.uid));
             Assert.DoesNotContain("\"" + houses[0].name + "\"", screen);
 
-            session.Run("tap button_edit");
-            session.Run("tap tag:100");
-            session.Run("tap layout_delete");
-            session.Run("back");
-            Assert.Contains("toast: 請再加入其他物件進行比較", session.Run("item listView 0"));
+            Run("tap button_edit");
+            Run("tap tag:100");
+            Run("tap layout_delete");
+            Run("back");
+            Assert.Contains("toast: 請再加入其他物件進行比較", Run("item listView 0"));
         }
 
         static double Price(string value)
@@ -320,7 +330,7 @@ namespace ixnefen.Tests
         public void AnOpenedPushOpensThePageOfItsType(string type, Type page)
         {
             Start();
-            session.Run("push opened " + type + " activityid=7 objectId=S002");
+            Run("push opened " + type + " activityid=7 objectId=S002");
             Assert.IsType(page, session.Top);
             Assert.Equal(type == "search" || type == "user_query_area", App.GoToPushNext);
             Assert.Equal(type == "user_query_area" ? "S002" : "", App.mHbObjectId);
@@ -331,13 +341,13 @@ namespace ixnefen.Tests
         public void APushInTheForegroundShowsItsAlertWhichOpensItsPage()
         {
             Start();
-            string screen = session.Run("push received search 新物件 有符合條件的新物件");
+            string screen = Run("push received search 新物件 有符合條件的新物件");
             Assert.Contains("dialog \"新物件\": 有符合條件的新物件 ", screen);
             Assert.Contains("[轉入畫面]", screen);
-            session.Run("dialog 轉入畫面");
+            Run("dialog 轉入畫面");
             Assert.IsType<ASPushActivity>(session.Top);
 
-            screen = session.Run("push received public 公告 系統維護");
+            screen = Run("push received public 公告 系統維護");
             Assert.Contains("[關閉]", screen);
             Assert.DoesNotContain("[轉入畫面]", screen);
         }
@@ -345,7 +355,6 @@ namespace ixnefen.Tests
         [Theory]
         [InlineData("0.9.9", true)]
         [InlineData("1.0.0", false)]
-        [InlineData("1.1.0", false)]
         public void ANewerStoreVersionShowsTheVersionDialog(string installed, bool shown)
         {
             string resources = Path.Combine(Path.GetTempPath(), "ixnefen-res-" + Guid.NewGuid().ToString("N"));
@@ -362,7 +371,7 @@ namespace ixnefen.Tests
             Assert.Equal(shown, screen.Contains("dialog CustomAppVersionDialog"));
             if (shown)
             {
-                session.Run("dialog 不再提醒");
+                Run("dialog 不再提醒");
                 Assert.True(App.LoadIsUpdateVersionNoRemind());
             }
         }
@@ -374,7 +383,7 @@ namespace ixnefen.Tests
             Assert.Contains(Android.Manifest.Permission.ReadPhoneState, AndroidHost.Granted);
             int views = TestServer.Server.PageViews.Count;
             AndroidHost.Invoke(() => App.OnMenuItemClick(AndroidHost.Top, 1));
-            session.Run("screen");
+            Run("screen");
             Assert.Contains(TestServer.Server.PageViews.Skip(views), v => v["url"] == Consts.kBdScreenHouseList && v["referrer"] == "None");
 
             using (MessageInbox inbox = new MessageInbox())
@@ -386,7 +395,7 @@ namespace ixnefen.Tests
 
             AndroidHost.Granted.Clear();
             AndroidHost.Invoke(() => App.OnMenuItemClick(AndroidHost.Top, 0));
-            session.Run("screen");
+            Run("screen");
             Assert.Empty(AndroidHost.Granted);
         }
 

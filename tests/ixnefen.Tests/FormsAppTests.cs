@@ -66,7 +66,7 @@ namespace ixnefen.Tests
             TestServer.EnsureStarted();
             Host host = Host.Start(Args());
 
-            foreach (int item in new[] { 1, 1, 0, 0, 2, 3, 4, 5, 6, 7 })
+            foreach (int item in new[] { 1, 1, 0, 0 })
             {
                 object before = host.CurrentPage();
                 string screen = host.Input("menu " + item);

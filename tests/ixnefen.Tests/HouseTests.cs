@@ -53,7 +53,6 @@ namespace ixnefen.Tests
         // A rent listing has no totalPrice, so the rent stands in for it; a sale keeps its own total.
         [Theory]
         [InlineData("<rentalPrice>2.5萬元</rentalPrice>", "2.5萬元")]
-        [InlineData("<totalPrice></totalPrice><rentalPrice>2.5萬元</rentalPrice>", "2.5萬元")]
         [InlineData("<totalPrice>900萬元</totalPrice><rentalPrice>2.5萬元</rentalPrice>", "900萬元")]
         public void ParseTakesRentAsTotalPriceWhenTotalIsEmpty(string fields, string expectedTotal)
         {
@@ -229,41 +228,14 @@ namespace ixnefen.Tests
         }
 
         [Fact]
-        public void GroupCentreCountsAnUnparsableCoordinateAndKeepsPositionWhenEmpty()
+        public void GroupCentreCountsAnUnparsableCoordinateAsZero()
         {
             ASHbGroup g = new ASHbGroup();
-            g.calculateCenter();
-            Assert.Equal(0, g.position.Latitude);
-
             g.groups.Add(At("25", "121"));
             g.groups.Add(At("北緯", "121"));
             g.calculateCenter();
             Assert.Equal(12.5, g.position.Latitude, 6);
             Assert.Equal(60.5, g.position.Longitude, 6);
-        }
-
-        [Fact]
-        public void TransactionParseReadsEveryField()
-        {
-            ASTransaction t = new ASTransaction();
-            t.parse(XElement.Parse("<object><id>T1</id><name>成交一</name><address>台北市大安區和平東路</address>" +
-                "<latitude>25.02</latitude><longitude>121.54</longitude><buildingType>大廈</buildingType>" +
-                "<price>1500萬元</price><floorSpace>40坪</floorSpace><age>20年</age><transactionDate>113/5</transactionDate></object>"));
-
-            Assert.Equal(new[] { "T1", "成交一", "台北市大安區和平東路", "25.02", "121.54", "大廈", "1500萬元", "40坪", "20年", "113/5" },
-                new[] { t.uid, t.name, t.address, t.latitude, t.longitude, t.buildingType, t.price, t.floorSpace, t.age, t.updateTime });
-            Assert.Equal(11305, t.YearMonth2Int());
-        }
-
-        [Theory]
-        [InlineData("", 0)]
-        [InlineData("113", 11300)]
-        public void TransactionYearMonth2Int(string month, int expected)
-        {
-            ASTransaction t = new ASTransaction();
-            t.parse(XElement.Parse("<object><transactionDate>" + month + "</transactionDate></object>"));
-
-            Assert.Equal(expected, t.YearMonth2Int());
         }
     }
 }

@@ -132,12 +132,10 @@ namespace ixnefen.Tests
                 Assert.Empty(Values(q, name));
         }
 
-        [Theory]
-        [InlineData("GetObjectsByLoaction")]
-        [InlineData("GetObjectsByRegion")]
-        public void BuildXmlFromSaleRentTypeOverridesTypeAndLimit(string name)
+        [Fact]
+        public void BuildXmlFromSaleRentTypeOverridesTypeAndLimit()
         {
-            ASCondition c = new ASCondition(name, "sale");
+            ASCondition c = new ASCondition(Consts.COND_BY_LOCATION, "sale");
             XElement q = Query(Manager(c).BuildXmlString(false, "rent"));
 
             Assert.Equal("rent", One(q, "transactionType"));

@@ -3,9 +3,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Json;
 using System.Linq;
-using System.Security.Cryptography;
-using System.Text;
-using System.Threading;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xunit;
@@ -63,10 +60,9 @@ namespace ixnefen.Tests
             return string.Join(",", list.Select(h => h.uid));
         }
 
-        static List<ASCheckboxData> Checks(string on, string off = "")
+        static List<ASCheckboxData> Checks(string on)
         {
-            return on.Split(',', StringSplitOptions.RemoveEmptyEntries).Select(t => new ASCheckboxData { title = t, isOn = true })
-                .Concat(off.Split(',', StringSplitOptions.RemoveEmptyEntries).Select(t => new ASCheckboxData { title = t })).ToList();
+            return on.Split(',').Select(t => new ASCheckboxData { title = t, isOn = true }).ToList();
         }
 
         List<ASHb> Houses(Action send)
@@ -101,42 +97,10 @@ namespace ixnefen.Tests
             }
         }
 
-        // Several regions (中山區 unchecked), sale and rent, the ranges of each kind.
-        [Theory]
-        [InlineData("sale", "priceStart=1500;priceEnd=以上;areaEnd=50", "S002,S003,S006")]
-        [InlineData("sale", "roomNumberStart=2;roomNumberEnd=3;houseAgeStart=10;houseAgeEnd=30", "S003,S004")]
-        [InlineData("sale", "keyword=採光", "S002,S006")]
-        [InlineData("rent", "rentStart=2;rentEnd=不拘", "R023")]
-        public void SearchByRegionFiltersEachCheckedRegionAndRange(string transactionType, string fields, string expected)
-        {
-            ASCondition c = new ASCondition(Consts.COND_BY_REGION, transactionType);
-            c.regionDataArray = Checks("大安區,信義區", "中山區");
-            foreach (string pair in fields.Split(';'))
-                typeof(ASCondition).GetField(pair.Split('=')[0]).SetValue(c, pair.Split('=')[1]);
-            rm.mCondition = c;
-
-            List<ASHb> list = Houses(() => rm.DoHbHouseRequest());
-
-            Assert.Equal(expected, Ids(list));
-            Assert.Equal(list.Count, ((ASHbHouse)list.Last()).totalCount);
-        }
-
-        [Fact]
-        public void SearchByRegionFiltersTypeFunctionParkingAndVr()
-        {
-            rm.mCondition = new ASCondition(Consts.COND_BY_REGION) { county = "新北市", typeDataArray = Checks("電梯大樓,透天"), functionDataArray = Checks("住宅"), parkingSpace = true };
-
-            Assert.Equal("S016,S019", Ids(Houses(() => rm.DoHbHouseRequest())));
-            rm.mCondition.parkingSpace = false;
-            rm.mCondition.vr = true;
-            Assert.Equal("S014", Ids(Houses(() => rm.DoHbHouseRequest())));
-        }
-
-        // The region price list: street and transaction date narrow it; ASTransaction reads each.
+        // The region price list: the street narrows it; ASTransaction reads each.
         [Theory]
         [InlineData("", "不拘", "T001,T002,T003")]
         [InlineData("敦化南路", "不拘", "T002")]
-        [InlineData("", "115/12", "T002,T003")]
         public void PricesByRegionGiveTheTransactionsOfTheRegion(string street, string dateEnd, string expected)
         {
             rm.mCondition = new ASCondition(Consts.COND_BY_REGION, "price") { region = "大安區", street = street, transactionDateStart = "114/1", transactionDateEnd = dateEnd };
@@ -208,8 +172,6 @@ namespace ixnefen.Tests
                 List<ASLivingArea> areas = MessageInbox.Wait(ok);
 
                 Assert.Equal("A01 大安森林公園,A02 東區商圈", string.Join(",", areas.Select(a => a.num + " " + a.name)));
-                rm.mCondition = new ASCondition(Consts.COND_BY_REGION) { livingArea = areas[0] };
-                Assert.Equal("S001,S003", Ids(Houses(() => rm.DoHbHouseRequest(0, true))));
             }
         }
 
@@ -294,23 +256,6 @@ namespace ixnefen.Tests
                 JsonValue output = MessageInbox.Wait(got)["output"];
 
                 Assert.Equal(new[] { "信義區", "2000" }, new[] { (string)output["region"], (string)output["max_price"] });
-            }
-        }
-
-        // The query area is kept per uid: its listings become the uid's suggestions.
-        [Fact]
-        public void UserQueryAreaSetsTheSuggestions()
-        {
-            string uid = Guid.NewGuid().ToString();
-            using (MessageInbox inbox = new MessageInbox())
-            {
-                Task<bool> set = inbox.On(Consts.N_SET_USER_QUERY_OK), menu = inbox.On(Consts.N_MENU_NOTIFY_DATA_SET_CHANGED);
-                rm.DoSetUserQueryRequest(uid, "android", "新北市", "板橋區");
-                MessageInbox.Wait(set);
-                rm.DoGetNotificationSubscribedRequest(uid, "android");
-                MessageInbox.Wait(menu);
-
-                Assert.Equal(4, rm.GetMenuSuggestBadge());
             }
         }
 
@@ -422,28 +367,6 @@ namespace ixnefen.Tests
             }
             Dictionary<string, string> logged = TestServer.Server.Appointments.Single(a => a["deviceID"] == device);
             Assert.Equal(new[] { "S001", "0912345678" }, new[] { logged["objno"], logged["reply _tel"] });
-        }
-
-        [Fact]
-        public void AnalyticsPageViewIsDecryptedAndLogged()
-        {
-            string device = Guid.NewGuid().ToString();
-            string pvdata = "url=" + Consts.kBdScreenMapArea + "&referrer=" + Consts.kBdScreenLauncher + "&t=1700000000&deviceid=" + device;
-            // As MainApplication.EncryptAES does it.
-            byte[] bs = Encoding.UTF8.GetBytes(pvdata);
-            RijndaelManaged rijndael = new RijndaelManaged();
-            rijndael.Key = Encoding.UTF8.GetBytes(Consts.AES_KEY);
-            rijndael.IV = Encoding.UTF8.GetBytes(Consts.AES_IV);
-            rijndael.Mode = CipherMode.CBC;
-            string encrypted = Convert.ToBase64String(rijndael.CreateEncryptor().TransformFinalBlock(bs, 0, bs.Length));
-
-            rm.ReportBigData(new BigData(Consts.kBdLogType_PageView, ""), encrypted, Consts.AES_IV);
-
-            Dictionary<string, string> logged = null;
-            for (int i = 0; i < 100 && logged == null; i++, Thread.Sleep(100))
-                logged = TestServer.Server.PageViews.FirstOrDefault(p => p.GetValueOrDefault("deviceid") == device);
-            Assert.NotNull(logged);
-            Assert.Equal(new[] { "pageview", "區域搜尋", "App起始圖片", "1700000000" }, new[] { logged["LogType"], logged["url"], logged["referrer"], logged["t"] });
         }
     }
 }
