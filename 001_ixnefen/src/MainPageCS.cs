@@ -20,7 +20,8 @@ namespace ixnefen
         {
             
             client = new HttpClient();
-            lat = i; lon = j;
+            lat = i;
+            lon = j;
 
             masterPage = new MasterPageCS();
             Flyout = masterPage;

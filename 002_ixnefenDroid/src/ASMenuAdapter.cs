@@ -4,7 +4,7 @@ using Android.Views;
 using Android.Widget;
 using Android.Content;
 using System.Json;
-using MessagingCenter = Xamarin.Forms.MessagingCenter;
+using MessagingCenter=Xamarin.Forms.MessagingCenter;
 
 namespace ixnefen.Droid
 {

@@ -10,7 +10,7 @@ namespace ixnefen.Droid.CstmView
     /// </summary>
     public class CustomAppVersionDialog : Dialog
     {
-        public CustomAppVersionDialog(Context context, int themeResId = Resource.Style.AppVersionDialog) : base(context, themeResId)
+        public CustomAppVersionDialog(Context context, int themeResId) : base(context, themeResId)
         {
         }
 

@@ -94,7 +94,7 @@ namespace ixnefen.StubServer
                 code = 500;
                 body = e.GetType().Name;
             }
-            byte[] bytes = body as byte[] ?? new UTF8Encoding(false).GetBytes(((string)body).Replace("&", ""));
+            byte[] bytes = body as byte[] ?? new UTF8Encoding(false).GetBytes((string)body);
             try
             {
                 ctx.Response.StatusCode = code;
@@ -125,22 +125,10 @@ namespace ixnefen.StubServer
                 type = "application/json";
                 return Api(path.Substring(12).Trim('/'), raw, ref code);
             }
-            if (path.StartsWith("/media/"))
+            if (path.StartsWith("/media/") && (path.EndsWith(".jpg") || path.EndsWith(".png")))
             {
-                if (path.EndsWith(".jpg") || path.EndsWith(".png"))
-                {
-                    type = "image/png";
-                    return Png;
-                }
-                type = "text/html";
-                return Page(path.Substring(7), "<p>" + path.Substring(7) + "</p>");
-            }
-            if (path == "/detail/app.aspx")
-            {
-                type = "text/html";
-                JsonNode h = Houses().FirstOrDefault(x => S(x, "id") == query.GetValueOrDefault("sn"));
-                return h == null ? Fail(ref code, Page("找不到物件", "<p>找不到物件</p>"), 404) : Page(S(h, "name"), HouseHtml(h) + "<p>" + S(h, "housingCharacteristics") + "</p>"
-                    + string.Concat(h["pictures"].AsArray().Select(p => "<img src=\"" + Abs(p.ToString()) + "\">")));
+                type = "image/png";
+                return Png;
             }
             if (path == "/BuyHouse/app.aspx")
             {
@@ -248,7 +236,7 @@ namespace ixnefen.StubServer
                 using (Aes aes = Aes.Create())
                 {
                     aes.Key = Encoding.UTF8.GetBytes(aesKey);
-                    aes.IV = Encoding.UTF8.GetBytes(form.GetValueOrDefault("iv", "") == "" ? "1234567890abcdef" : form["iv"]);
+                    aes.IV = Encoding.UTF8.GetBytes(form["iv"]);
                     byte[] cipher = Convert.FromBase64String(form["Pvdata"]);
                     entry = Form(Encoding.UTF8.GetString(aes.DecryptCbc(cipher, aes.IV)).Replace("+", "%2B"));
                 }
