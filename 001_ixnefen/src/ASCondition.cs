@@ -131,13 +131,15 @@ namespace ixnefen
         }
 
         /// <summary>
-        /// There is no branch for an open start with a set end, so a start of "0" with an end of 3
-        /// gives "0_3". The default start of "1" with an open end gives "1_0".
+        /// An open start with a set end is sent as 0, so 不拘 with an end of 3 gives "0_3". The
+        /// default start of "1" with an open end gives "1_0".
         /// </summary>
         public string GetWebParamWithRoomNumber()
         {
             if (mExceptions.Contains(roomNumberStart) && mExceptions.Contains(roomNumberEnd))
                 return "";
+            else if (mExceptions.Contains(roomNumberStart))
+                return "0_" + roomNumberEnd;
             else if (mExceptions.Contains(roomNumberEnd))
                 return roomNumberStart + "_0";
             else

@@ -40,21 +40,24 @@ namespace ixnefen
         }
 
         /// <summary>
-        /// Averages the listings' coordinates. A coordinate that fails to parse is skipped but
-        /// still counted in the divisor, so it pulls the average toward zero. For example, (25,121)
-        /// and (25,121) give (25,121). With an empty list the position is left unchanged.
+        /// Averages the listings' coordinates. A listing whose coordinates fail to parse is left
+        /// out of both sums and the divisor. For example, (25,121) and (25,121) give (25,121).
+        /// With no parsable listing the position is left unchanged.
         /// </summary>
         public void calculateCenter()
         {
             double latitude = 0;
             double longitude = 0;
+            int count = 0;
 
             foreach (var house in groups)
             {
                 try
                 {
-                    latitude += Convert.ToDouble(house.latitude);
+                    double houseLatitude = Convert.ToDouble(house.latitude);
                     longitude += Convert.ToDouble(house.longitude);
+                    latitude += houseLatitude;
+                    ++count;
                 }
                 catch (Exception e)
                 {
@@ -62,7 +65,6 @@ namespace ixnefen
                 }
             }
 
-            int count = groups.Count;
             if (count > 0)
             {
                 double avgLati = latitude / count;

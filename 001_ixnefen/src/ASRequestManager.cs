@@ -328,6 +328,7 @@ namespace ixnefen
             }
             catch (Exception)
             {
+                throw;
             }
         }
 
@@ -492,7 +493,7 @@ namespace ixnefen
                 if (mCondition.keyword != "")
                 {
                     strQueryString += "<condition name=\"keyword\">";
-                    strQueryString += mCondition.keyword;
+                    strQueryString += System.Security.SecurityElement.Escape(mCondition.keyword);
                     strQueryString += "</condition>";
                 }
                 if (mCondition.parkingSpace == true)
@@ -565,7 +566,7 @@ namespace ixnefen
             {
                 mHouseList.Clear();
                 string requestXML = BuildXmlString(isSingleRegionQuery, "sale");
-                GetResponseString(requestXML, tag, isGetDateGroup, "sale");
+                GetResponseString(requestXML, tag, isGetDateGroup, "sale", isSingleRegionQuery);
             }
             catch (Exception)
             {
@@ -609,7 +610,7 @@ namespace ixnefen
                 }
         }
 
-        private async Task<string> GetResponseString(string requestXML, int tag=0, bool isGetDateGroup=false, string fromSaleRentType = "")
+        private async Task<string> GetResponseString(string requestXML, int tag=0, bool isGetDateGroup=false, string fromSaleRentType = "", bool isSingleRegionQuery = false)
         {
             try
             {
@@ -683,7 +684,7 @@ namespace ixnefen
                         {
                             if (fromSaleRentType == "sale")
                             {
-                                string requestXML2 = BuildXmlString(false, "rent");
+                                string requestXML2 = BuildXmlString(isSingleRegionQuery, "rent");
                                 GetResponseString(requestXML2, tag, isGetDateGroup, "rent");
                             }
                             else
@@ -803,30 +804,37 @@ namespace ixnefen
         }
         private async Task<string> GetHBStoreResponseString(string requestXML)
         {
-            var httpClient = new HttpClient();
+            try
+            {
+                var httpClient = new HttpClient();
 
-            var values = new[]
-            {
-                    new KeyValuePair<string, string>("param1", requestXML)
-            };
-            var content = new FormUrlEncodedContent(values);
-            var response = await httpClient.PostAsync(Consts.HOST_01, content);
-            if (response.IsSuccessStatusCode)
-            {
-                string strXml = response.Content.ReadAsStringAsync().Result;
-                strXml = strXml.Replace("&", "");
-                strXml = ReplaceHexadecimalSymbols(strXml);
-                IEnumerable<XElement> node = XDocument.Parse(strXml).Root.Element("stores").Elements("store");
-                mShopList.Clear();
-                foreach (XElement item in node)
+                var values = new[]
                 {
-                    ASHbStore shop = new ASHbStore();
-                    shop.parse(item);
-                    mShopList.Add(shop);
+                        new KeyValuePair<string, string>("param1", requestXML)
+                };
+                var content = new FormUrlEncodedContent(values);
+                var response = await httpClient.PostAsync(Consts.HOST_01, content);
+                if (response.IsSuccessStatusCode)
+                {
+                    string strXml = response.Content.ReadAsStringAsync().Result;
+                    strXml = strXml.Replace("&", "");
+                    strXml = ReplaceHexadecimalSymbols(strXml);
+                    IEnumerable<XElement> node = XDocument.Parse(strXml).Root.Element("stores").Elements("store");
+                    mShopList.Clear();
+                    foreach (XElement item in node)
+                    {
+                        ASHbStore shop = new ASHbStore();
+                        shop.parse(item);
+                        mShopList.Add(shop);
+                    }
+                    MessagingCenter.Send(this, Consts.N_GET_HB_STORE, mShopList);
                 }
-                MessagingCenter.Send(this, Consts.N_GET_HB_STORE, mShopList);
+                else
+                {
+                    MessagingCenter.Send(this, Consts.N_GET_HOUSES_FAILED);
+                }
             }
-            else
+            catch (Exception)
             {
                 MessagingCenter.Send(this, Consts.N_GET_HOUSES_FAILED);
             }
@@ -939,9 +947,14 @@ namespace ixnefen
                     }
                     MessagingCenter.Send(this, Consts.N_GET_REGIONS);
                 }
+                else
+                {
+                    MessagingCenter.Send(this, Consts.N_GET_HOUSES_FAILED);
+                }
             }
             catch (Exception)
             {
+                    MessagingCenter.Send(this, Consts.N_GET_HOUSES_FAILED);
 	        }
             return null;
         }
@@ -966,7 +979,7 @@ namespace ixnefen
                     new KeyValuePair<string, string>("Pass", "YOUR_ACCOUNT_PASSWORD"),
                     new KeyValuePair<string, string>("Name", name),
                     new KeyValuePair<string, string>("Sex", sex),
-                    new KeyValuePair<string, string>("reply _tel", phone),
+                    new KeyValuePair<string, string>("reply_tel", phone),
                     new KeyValuePair<string, string>("reply_mobile", phone),
                     new KeyValuePair<string, string>("deviceToken", mDeviceToken),
                     new KeyValuePair<string, string>("deviceID", deviceID),
@@ -1379,6 +1392,7 @@ namespace ixnefen
             }
             catch (Exception)
             {
+                MessagingCenter.Send(this, Consts.N_GET_SEARCH_SETTINGS_FAILED);
             }
 
             return null;
@@ -1439,6 +1453,7 @@ namespace ixnefen
             }
             catch (Exception)
             {
+                MessagingCenter.Send(this, Consts.N_SET_SEARCH_SETTINGS_FAILED);
             }
 
             return null;
@@ -1489,6 +1504,7 @@ namespace ixnefen
             }
             catch (Exception)
             {
+                MessagingCenter.Send(this, Consts.N_SET_USER_QUERY_FAILED);
             }
 
             return null;
@@ -1541,6 +1557,7 @@ namespace ixnefen
             }
             catch (Exception)
             {
+                MessagingCenter.Send(this, Consts.N_SET_NOTIFICATION_SUBSCRIBED_ERR);
             }
             return null;
         }
@@ -1602,6 +1619,7 @@ namespace ixnefen
             }
             catch (Exception)
             {
+                MessagingCenter.Send(this, Consts.N_GET_NOTIFICATION_SUBSCRIBED_ERR);
             }
 
             return null;
@@ -1660,6 +1678,7 @@ namespace ixnefen
             }
             catch (Exception)
             {
+                MessagingCenter.Send(this, Consts.N_CLEAN_SUBSCRIBE_UNREAD_ERR);
             }
 
             return null;

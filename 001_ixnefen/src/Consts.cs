@@ -16,13 +16,14 @@ namespace ixnefen
         }
 
         /// <summary>
-        /// The key and IV are read from here by whatever does the AES work, so both must match the
-        /// other side exactly.
+        /// The key is read from here by whatever does the AES work, so it must match the other side
+        /// exactly.
         /// </summary>
         public static string AES_KEY = "YOUR_AES_KEY_HERE";
         /// <summary>
         /// Sixteen characters, which matches the 16-byte AES block size when taken as one byte per
-        /// character.
+        /// character. The analytics payload does not use it: each message gets a fresh random IV
+        /// of this size, sent beside it.
         /// </summary>
         public static string AES_IV = "1234567890abcdef";
 

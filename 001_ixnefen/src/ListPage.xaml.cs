@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Net.Http;
 using System.Xml.Linq;
 using Xamarin.Forms;
@@ -20,10 +21,10 @@ namespace ixnefen
         {
             client = new HttpClient();
 
-            // i and j are inserted with the current culture's number format, so a locale that uses
-            // a comma decimal separator sends a comma in the coordinates. The distance,
-            // transaction type and price range are fixed for every query.
-            string text1 = "<query tag=\"23434567\"><name>GetObjectsByLoaction</name><conditions><condition name=\"latitude\">" + i + "</condition><condition name=\"longitude\">" + j + "</condition><condition name=\"distance\">500</condition><condition name=\"transactionType\">sale</condition><condition name=\"priceStart\">0</condition><condition name=\"priceEnd\">不拘</condition></conditions></query>";
+            // i and j are inserted with the invariant number format, so the coordinates keep a
+            // decimal point in every locale. The distance, transaction type and price range are
+            // fixed for every query.
+            string text1 = "<query tag=\"23434567\"><name>GetObjectsByLoaction</name><conditions><condition name=\"latitude\">" + i.ToString(CultureInfo.InvariantCulture) + "</condition><condition name=\"longitude\">" + j.ToString(CultureInfo.InvariantCulture) + "</condition><condition name=\"distance\">500</condition><condition name=\"transactionType\">sale</condition><condition name=\"priceStart\">0</condition><condition name=\"priceEnd\">不拘</condition></conditions></query>";
 
             // 送出的參數
             var postData = new List<KeyValuePair<string, string>>();

@@ -1,6 +1,7 @@
 using System.Net.Http;
 using System.Collections.ObjectModel;
 using System.Collections.Generic;
+using System.Globalization;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamarin.Forms.Maps;
@@ -18,10 +19,9 @@ namespace ixnefen
 			
 			InitializeComponent();
 			veggies = new ObservableCollection<VeggieViewModel>();
-			// i and j are joined into the query as latitude and longitude using the current
-			// culture's number format; the search radius is 500 and only sale listings are asked
-			// for.
-			string param01 = "<query tag=\"23434567\"><name>GetObjectsByLoaction</name><conditions><condition name=\"latitude\">" + i + "</condition>" + "<condition name=\"longitude\">" + j + "</condition><condition name=\"distance\">500</condition><condition name=\"transactionType\">sale</condition><condition name=\"priceStart\">0</condition><condition name=\"priceEnd\">不拘</condition></conditions></query>";
+			// i and j are joined into the query as latitude and longitude using the invariant
+			// number format; the search radius is 500 and only sale listings are asked for.
+			string param01 = "<query tag=\"23434567\"><name>GetObjectsByLoaction</name><conditions><condition name=\"latitude\">" + i.ToString(CultureInfo.InvariantCulture) + "</condition>" + "<condition name=\"longitude\">" + j.ToString(CultureInfo.InvariantCulture) + "</condition><condition name=\"distance\">500</condition><condition name=\"transactionType\">sale</condition><condition name=\"priceStart\">0</condition><condition name=\"priceEnd\">不拘</condition></conditions></query>";
 			
 			var postData = new List<KeyValuePair<string, string>>();
 			postData.Add(new KeyValuePair<string, string>("param1", param01));

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 
 using Xamarin.Forms;
@@ -37,8 +38,8 @@ namespace ixnefen
             string XML = "<query tag=\"23434567\">" +
                 "<name>GetObjectsByLoaction</name>" +
                 "<conditions>" +
-                    "<condition name=\"latitude\">"+i+"</condition>" +
-                    "<condition name=\"longitude\">"+j+ "</condition>" +
+                    "<condition name=\"latitude\">"+i.ToString(CultureInfo.InvariantCulture)+"</condition>" +
+                    "<condition name=\"longitude\">"+j.ToString(CultureInfo.InvariantCulture)+ "</condition>" +
                     "<condition name=\"distance\">500</condition>" +
                     "<condition name=\"transactionType\">sale</condition>" +
                     "<condition name=\"priceStart\">0</condition>" +
@@ -74,8 +75,8 @@ namespace ixnefen
                 {
                     // Throws on text that is not a number, which stops the remaining objects and
                     // the map move.
-                    double lon = Convert.ToDouble(longitude);
-                    double lat = Convert.ToDouble(latitude);
+                    double lon = Convert.ToDouble(longitude, CultureInfo.InvariantCulture);
+                    double lat = Convert.ToDouble(latitude, CultureInfo.InvariantCulture);
                     // Position takes latitude first, then longitude.
                     var position = new Position(lat, lon);
                     CustomPin pin = new CustomPin

@@ -960,11 +960,12 @@ namespace ixnefen.Droid
         //----------------------------------- BigData ------------------------------------------------
         public void ReportBigData(BigData data)
         {
-            String enc_str = CreatePvdata(data);
-            ASRequestManager.Instance().ReportBigData(data, enc_str, Consts.AES_IV);
+            String iv = Convert.ToBase64String(RandomNumberGenerator.GetBytes(12));
+            String enc_str = CreatePvdata(data, iv);
+            ASRequestManager.Instance().ReportBigData(data, enc_str, iv);
         }
 
-        String CreatePvdata(BigData data)
+        String CreatePvdata(BigData data, String iv)
         {
             String pvdata = "";
             if (data.now_page == null || "".Equals(data.now_page))
@@ -994,26 +995,26 @@ namespace ixnefen.Droid
                 pvdata += "&deviceid=unknown";
             }
 
-            return EncryptAES(pvdata);
+            return EncryptAES(pvdata, iv);
         }
 
-        String EncryptAES(string source)
+        String EncryptAES(string source, string iv)
         {
             byte[] bs = Encoding.UTF8.GetBytes(source);
             RijndaelManaged rm = new RijndaelManaged();
             rm.Key = Encoding.UTF8.GetBytes(Consts.AES_KEY);
-            rm.IV = Encoding.UTF8.GetBytes(Consts.AES_IV);
+            rm.IV = Encoding.UTF8.GetBytes(iv);
             rm.Mode = CipherMode.CBC;
             ICryptoTransform ct = rm.CreateEncryptor();
             return Convert.ToBase64String(ct.TransformFinalBlock(bs, 0, bs.Length));
         }
 
-        public static String DecryptAES(String source)
+        public static String DecryptAES(String source, String iv)
         {
             byte[] bs = Convert.FromBase64String(source);
             RijndaelManaged rm = new RijndaelManaged();
             rm.Key = Encoding.UTF8.GetBytes(Consts.AES_KEY);
-            rm.IV = Encoding.UTF8.GetBytes(Consts.AES_IV);
+            rm.IV = Encoding.UTF8.GetBytes(iv);
             rm.Mode = CipherMode.CBC;
             ICryptoTransform ct = rm.CreateDecryptor();
             return Encoding.UTF8.GetString(ct.TransformFinalBlock(bs, 0, bs.Length));

@@ -38,7 +38,7 @@ namespace ixnefen.StubServer
         /// <summary>The address it serves, ending in "/".</summary>
         public string BaseUrl { get; private set; }
 
-        /// <summary>Analytics logs, Pvdata decrypted: LogType, Action, Param, url, referrer, t, deviceid.</summary>
+        /// <summary>Analytics logs, Pvdata decrypted: LogType, Action, Param, iv, url, referrer, t, deviceid.</summary>
         public List<Dictionary<string, string>> PageViews { get { lock (gate) return pageViews.ToList(); } }
 
         /// <summary>Appointment forms accepted, as received.</summary>
@@ -220,7 +220,7 @@ namespace ixnefen.StubServer
         string Appoint(Dictionary<string, string> form, ref int code)
         {
             JsonNode h = Houses().FirstOrDefault(x => S(x, "id") == form.GetValueOrDefault("objno"));
-            string phone = form.GetValueOrDefault("reply _tel", "");
+            string phone = form.GetValueOrDefault("reply_tel", "");
             if (h == null || form.GetValueOrDefault("Name", "") == "" || phone == "")
                 return Fail(ref code, "預約失敗：請填寫姓名、電話並指定物件");
             lock (gate)
@@ -245,7 +245,7 @@ namespace ixnefen.StubServer
             {
                 return Fail(ref code, "bad Pvdata");
             }
-            foreach (string key in new[] { "LogType", "Action", "Param" })
+            foreach (string key in new[] { "LogType", "Action", "Param", "iv" })
                 if (form.ContainsKey(key))
                     entry[key] = form[key];
             lock (gate)

@@ -23,12 +23,12 @@ namespace ixnefen.Tests
             Assert.Equal(expected, c.GetWebParamWithHouseAge());
         }
 
-        // Room number has no open-start branch: an open start with a set end is sent as given.
+        // Room number: an open start with a set end is sent as 0.
         [Theory]
         [InlineData("0", "不拘", "")]
         [InlineData("2", "不拘", "2_0")]
-        [InlineData("0", "3", "0_3")]
-        public void RoomNumberHasNoOpenStartBranch(string start, string end, string expected)
+        [InlineData("不拘", "3", "0_3")]
+        public void RoomNumberSendsAnOpenStartAsZero(string start, string end, string expected)
         {
             ASCondition c = new ASCondition();
             c.roomNumberStart = start; c.roomNumberEnd = end;

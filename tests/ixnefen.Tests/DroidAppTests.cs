@@ -385,6 +385,11 @@ namespace ixnefen.Tests
             AndroidHost.Invoke(() => App.OnMenuItemClick(AndroidHost.Top, 1));
             Run("screen");
             Assert.Contains(TestServer.Server.PageViews.Skip(views), v => v["url"] == Consts.kBdScreenHouseList && v["referrer"] == "None");
+            AndroidHost.Invoke(() => App.ReportBigData(new BigData(Consts.kBdLogType_PageView, "")));
+            Run("screen");
+            List<string> ivs = TestServer.Server.PageViews.Skip(views).Select(v => v["iv"]).ToList();
+            Assert.True(ivs.Count >= 2);
+            Assert.Equal(ivs.Count, ivs.Distinct().Count());
 
             using (MessageInbox inbox = new MessageInbox())
             {

@@ -1,5 +1,6 @@
 extern alias formshost;
 using System;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
@@ -33,6 +34,8 @@ namespace ixnefen.Tests
             worker.DoWork(Lat, Lon);
             int houses = worker.map.Pins.Count;
             Assert.True(houses >= 2);
+            Worker inCommaLocale = FormsAppTests.InCommaDecimalLocale(() => { Worker w = new Worker { map = new CustomMap() }; w.DoWork(Lat, Lon); return w; });
+            Assert.Equal(worker.map.Pins.Select(p => p.Position), inCommaLocale.map.Pins.Select(p => p.Position));
 
             for (int i = 0; i < 160; i++)
                 worker.addString("n" + i);

@@ -228,14 +228,14 @@ namespace ixnefen.Tests
         }
 
         [Fact]
-        public void GroupCentreCountsAnUnparsableCoordinateAsZero()
+        public void GroupCentreLeavesOutAnUnparsableCoordinate()
         {
             ASHbGroup g = new ASHbGroup();
             g.groups.Add(At("25", "121"));
             g.groups.Add(At("北緯", "121"));
             g.calculateCenter();
-            Assert.Equal(12.5, g.position.Latitude, 6);
-            Assert.Equal(60.5, g.position.Longitude, 6);
+            Assert.Equal(25, g.position.Latitude, 6);
+            Assert.Equal(121, g.position.Longitude, 6);
         }
     }
 }

@@ -102,6 +102,7 @@ namespace ixnefen.Tests
             ixnefen.Stubs.LocalSetting.Apply("http://127.0.0.1:9", Consts.AES_KEY);
 
             Fails(Consts.N_GET_HOUSES_FAILED, () => rm.DoHbHouseRequest());
+            Fails(Consts.N_GET_HOUSES_FAILED, () => rm.DoGetHbStoreRequest(25.03, 121.54, ""));
             Fails(Consts.N_GET_HOUSES_FAILED, () => rm.DoHTMLStringRequest(new List<string> { "S001" }));
             Fails(Consts.N_GET_SUGGEST_OBJS_FAILED, () => rm.DoGetSuggestObjsRequest(new ASCondition()));
             Fails(Consts.N_GET_GREATE_HOME_VERSION_FROM_APP_STORE_FAILED, () => rm.DoGetIxneFenVersionFromAppStore());

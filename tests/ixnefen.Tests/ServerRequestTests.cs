@@ -123,6 +123,17 @@ namespace ixnefen.Tests
             Assert.Equal(new[] { "T002", "公寓", "1705萬元", "114/6" }, new[] { t.uid, t.buildingType, t.price, t.updateTime });
         }
 
+        // Sale then rent together: the rent query keeps the single region too.
+        [Fact]
+        public void SaleAndRentOfOneRegionComeTogether()
+        {
+            rm.mCondition = new ASCondition(Consts.COND_BY_REGION) { region = "大安區", regionDataArray = Checks("信義區") };
+
+            List<ASHb> list = Houses(() => rm.DoHbHouseRequestAll(0, true));
+
+            Assert.Equal("S001,S002,S003,S004,R021,R022", Ids(list));
+        }
+
         [Fact]
         public void HousesByIdsComeInTheOrderAsked()
         {
@@ -366,7 +377,7 @@ namespace ixnefen.Tests
                 Assert.StartsWith("預約成功", MessageInbox.Wait(ok));
             }
             Dictionary<string, string> logged = TestServer.Server.Appointments.Single(a => a["deviceID"] == device);
-            Assert.Equal(new[] { "S001", "0912345678" }, new[] { logged["objno"], logged["reply _tel"] });
+            Assert.Equal(new[] { "S001", "0912345678" }, new[] { logged["objno"], logged["reply_tel"] });
         }
     }
 }
