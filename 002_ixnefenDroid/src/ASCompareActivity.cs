@@ -69,6 +69,13 @@ namespace ixnefen.Droid
             ((MainApplication)this.Application).ReportGoogleAnalyticsScreen(Consts.kGaScreenToolCompare, nameof(ASCompareActivity));
         }
 
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+            // Released so the static field does not keep this finished screen alive.
+            mScrollView = null;
+        }
+
         public override bool OnKeyDown(Keycode keyCode, KeyEvent e)
         {
             if (keyCode == Keycode.Back)
@@ -157,9 +164,9 @@ namespace ixnefen.Droid
                             this.mHbHouseList.Remove(house);
                         }
                     }
-                    // The rebuild must come before changeEditState. The new overlays start hidden,
-                    // and changeEditState then walks the shortened list, flips isEdit back to
-                    // false and restores the "編輯" label.
+                    // The rebuild must come before changeEditState. The new overlays start shown,
+                    // as isEdit is still set, and changeEditState then walks the shortened list,
+                    // hides them, flips isEdit back to false and restores the "編輯" label.
                     this.resetCompareListView();
                     this.changeEditState();
 
@@ -254,6 +261,7 @@ namespace ixnefen.Droid
 
             this.mLayoutSort.Click += delegate
             {
+                this.isHiddenSortList = true;
                 this.mLayoutSort.Visibility = ViewStates.Gone;
             };
         }
@@ -353,7 +361,7 @@ namespace ixnefen.Droid
             editLayout.SetBackgroundResource(Resource.Color.editViewBgColor);
             editLayout.House = house;
             editLayout.Tag = TAG_EDIT_VIEW + index;
-            editLayout.Visibility = ViewStates.Gone;
+            editLayout.Visibility = isEdit ? ViewStates.Visible : ViewStates.Gone;
 
             ImageButton imageButton = new ImageButton(this);
             imageButton.SetImageResource(Resource.Drawable.icon_checkbox_unselected);

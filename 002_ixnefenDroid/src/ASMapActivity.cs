@@ -212,22 +212,22 @@ namespace ixnefen.Droid
             
         }
 
-        /// <summary>
-        /// Subscriptions are removed here and added again in OnStart, so replies that arrive while
-        /// paused are lost; isOnResumeRefresh covers that case.
-        /// </summary>
         protected override void OnPause()
         {
             base.OnPause();
             ResetTitleView(false);
+        }
+
+        /// <summary>
+        /// Subscriptions are removed here and added again in OnStart, so replies that arrive while
+        /// stopped are lost; isOnResumeRefresh covers that case.
+        /// </summary>
+        protected override void OnStop() {
+            base.OnStop();
             Xamarin.Forms.MessagingCenter.Unsubscribe<ASRequestManager, List<ASHb>>(this, Consts.N_GET_HOUSES_OK);
             Xamarin.Forms.MessagingCenter.Unsubscribe<ASRequestManager, int>(this, Consts.N_GET_HOUSES_REQUEST_TAG);
             Xamarin.Forms.MessagingCenter.Unsubscribe<ASRequestManager>(this, Consts.N_GET_HOUSES_FAILED);
             Xamarin.Forms.MessagingCenter.Unsubscribe<ASRequestManager>(this, Consts.N_ADDR_TO_COORD_FAILED);
-        }
-
-        protected override void OnStop() {
-            base.OnStop();
             HideAllListViews();
             // Stops GPS updates once the screen is no longer visible.
             mLocationManager.RemoveUpdates(this);
@@ -573,9 +573,13 @@ namespace ixnefen.Droid
             Console.WriteLine("OnMapReady");
             mMap = map;
             mMap.MapType = GoogleMap.MapTypeNormal;
+            mMap.InfoWindowClick -= OnInfoWindowClick;
             mMap.InfoWindowClick += OnInfoWindowClick;
+            mMap.CameraChange -= OnCameraChanged;
             mMap.CameraChange += OnCameraChanged;
+            mMap.MarkerClick -= OnMarkerClicked;
             mMap.MarkerClick += OnMarkerClicked;
+            mMap.MapClick -= OnMapClick;
             mMap.MapClick += OnMapClick;
             try {
                 if (mQueryName == Consts.COND_BY_LOCATION) {
@@ -610,15 +614,21 @@ namespace ixnefen.Droid
         private void LocateByAddress(string address) {
             // Geocoding runs off the UI thread, and the map is touched only through RunOnUiThread.
             new Thread(async () => {
-                Geocoder geo = new Geocoder(this, Locale.TraditionalChinese);
-                IList<Android.Locations.Address> loc = await geo.GetFromLocationNameAsync(address, 1);
-                // With no geocoding match the map stays where it is and no request is sent.
-                if (loc.Count > 0) {
-                    Android.Locations.Address adr = loc[0];
-                    LatLng latlng = new LatLng(adr.Latitude, adr.Longitude);
-                    RunOnUiThread(() => {
-                        MapMoveAndRequest(latlng);
-                    });
+                try {
+                    Geocoder geo = new Geocoder(this, Locale.TraditionalChinese);
+                    IList<Android.Locations.Address> loc = await geo.GetFromLocationNameAsync(address, 1);
+                    // With no geocoding match, or no geocoder, the map stays where it is and no
+                    // request is sent.
+                    if (loc != null && loc.Count > 0) {
+                        Android.Locations.Address adr = loc[0];
+                        LatLng latlng = new LatLng(adr.Latitude, adr.Longitude);
+                        RunOnUiThread(() => {
+                            MapMoveAndRequest(latlng);
+                        });
+                    }
+                }
+                catch (Exception err) {
+                    Console.WriteLine(err);
                 }
             }).Start();
         }
@@ -985,9 +995,8 @@ namespace ixnefen.Droid
                 // wrap-content size; that size is then read back from MeasuredWidth and
                 // MeasuredHeight.
                 view.Measure(measuredWidth, measuredHeight);
-                // Layout is given 0 by 0 bounds here, while the bitmap is sized from the measured
-                // values on the next lines.
-                view.Layout(0, 0, measuredWidth, measuredHeight);
+                // Laid out at the measured size, which the bitmap below is sized from too.
+                view.Layout(0, 0, view.MeasuredWidth, view.MeasuredHeight);
                 Console.WriteLine("-view = ({0}, {1})", view.MeasuredWidth, view.MeasuredHeight);
                 // Argb4444 uses 2 bytes per pixel, half of Argb8888, for each marker icon.
                 Bitmap bitmap = Bitmap.CreateBitmap(view.MeasuredWidth, view.MeasuredHeight, Bitmap.Config.Argb4444);
@@ -1147,13 +1156,13 @@ namespace ixnefen.Droid
                         // 距離差の判定基準値 = 画面横のピクセル値と地図が移動距離比を測定する)
                         float linePoint = Resources.DisplayMetrics.WidthPixels * 0.1f;
                         Console.WriteLine("diff = {0}", distance);
-                        // The reference point moves on every drag, even a small one, so several
-                        // short drags never add up to a reload.
-                        mCurrentLocation = e.Position.Target;
+                        // The reference point moves only on a reload, so several short drags add up
+                        // to one.
                         if(distance <= linePoint) {
                             return;
                         } else {
                             Console.WriteLine("=== Reload Map ===");
+                            mCurrentLocation = e.Position.Target;
                             ASRequestManager.Instance().mCondition.latitude = e.Position.Target.Latitude.ToString();
                             ASRequestManager.Instance().mCondition.longitude = e.Position.Target.Longitude.ToString();
                             DoRequst();
@@ -1272,11 +1281,14 @@ namespace ixnefen.Droid
             try {
                 // Throws if no map is ready yet; the catch below swallows it.
                 mMap.MapType = GoogleMap.MapTypeNormal;
-                // Each fix adds these handlers again on top of those from OnMapReady, so each
-                // event then runs its handler once per subscription.
+                // Each handler is removed first, so one added in OnMapReady is not added twice.
+                mMap.InfoWindowClick -= OnInfoWindowClick;
                 mMap.InfoWindowClick += OnInfoWindowClick;
+                mMap.CameraChange -= OnCameraChanged;
                 mMap.CameraChange += OnCameraChanged;
+                mMap.MarkerClick -= OnMarkerClicked;
                 mMap.MarkerClick += OnMarkerClicked;
+                mMap.MapClick -= OnMapClick;
                 mMap.MapClick += OnMapClick;
                 LatLng currLocation = new LatLng(location.Latitude, location.Longitude);
                 MapMoveAndRequest(currLocation);

@@ -163,8 +163,8 @@ namespace ixnefen.Droid
                 mMap.MarkerClick += OnMarkerClicked;
                 mMap.MapClick += OnMapClick;
 
-                if (mQueryName == Consts.COND_BY_LOCATION) {
-                    Location currentLocation = GetCurrentLocation ();
+                Location currentLocation = mQueryName == Consts.COND_BY_LOCATION ? GetCurrentLocation () : null;
+                if (currentLocation != null) {
                     LatLng latlon = new LatLng (
                                         currentLocation.Latitude,
                                         currentLocation.Longitude);
@@ -237,8 +237,8 @@ namespace ixnefen.Droid
                 LocationManager lm = (LocationManager)Activity.GetSystemService (Android.Content.Context.LocationService);
                 // Last known locations are tried in this order: the GPS provider, the best
                 // provider for fine accuracy (enabled or not), and then the network provider. The
-                // result can be null, and OnMapReady then throws and is caught before any request
-                // is made.
+                // result can be null, and OnMapReady then requests around the condition's last
+                // position.
                 Android.Locations.Location location = lm.GetLastKnownLocation (LocationManager.GpsProvider);
 
                 if (location != null)
@@ -363,10 +363,11 @@ namespace ixnefen.Droid
                     marker1.Visibility = ViewStates.Visible;
                     marker2.Visibility = ViewStates.Gone;
                     var textView1 = (TextView)customMarkerView.FindViewById (Resource.Id.tv);
-                    // A single-item group is treated as a house. A lone store group would give
-                    // null here, which the catch handles by returning null.
+                    // A single-item group shows its house's price and area; a lone store group is
+                    // not a house and keeps the text empty.
                     var house = group.groups.First () as ASHbHouse;
-                    textView1.Text = house.totalPrice + "|" + house.floorSpace;
+                    if (house != null)
+                        textView1.Text = house.totalPrice + "|" + house.floorSpace;
                 }
 
                 if (count > 1) {
@@ -386,7 +387,7 @@ namespace ixnefen.Droid
                 int heightMeasureSpec = 0;
 
                 customMarkerView.Measure (widthMeasureSpec, heightMeasureSpec);
-                customMarkerView.Layout (0, 0, widthMeasureSpec, heightMeasureSpec);
+                customMarkerView.Layout (0, 0, customMarkerView.MeasuredWidth, customMarkerView.MeasuredHeight);
 
                 Bitmap bitmap = Bitmap.CreateBitmap (customMarkerView.MeasuredWidth,
                                   customMarkerView.MeasuredHeight, Bitmap.Config.Argb4444);

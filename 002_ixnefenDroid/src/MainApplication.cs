@@ -980,7 +980,7 @@ namespace ixnefen.Droid
             }
             pvdata += "&referrer="+data.prev_page;
 
-            double unixNowTime = DateTime.Now.Subtract(new DateTime(1970, 1, 1)).TotalSeconds;
+            double unixNowTime = DateTime.UtcNow.Subtract(new DateTime(1970, 1, 1)).TotalSeconds;
             int nowTime = Convert.ToInt32(unixNowTime);
             pvdata += "&t="+Convert.ToString(nowTime);
 
@@ -1502,7 +1502,7 @@ namespace ixnefen.Droid
             {
                 deviceId = Settings.Secure.GetString(Application.Context.ContentResolver, Settings.Secure.AndroidId);
             }
-            else
+            else if (checkSelfPermission(Android.Manifest.Permission.ReadPhoneState))
             {
                 TelephonyManager telephonyManager = (TelephonyManager)GetSystemService(Context.TelephonyService);
                 deviceId = telephonyManager.DeviceId;
