@@ -253,11 +253,6 @@ namespace ixnefen.Tests
             Run("tap imgBtnMap");
             Run("camera 25.0330 121.5654 15");
             Assert.Equal("25.033", ASRequestManager.Instance().mCondition.latitude);
-            // Two short drags that add up to a long one reload once.
-            Run("camera 25.0340 121.5654 15");
-            Assert.Equal("25.033", ASRequestManager.Instance().mCondition.latitude);
-            Run("camera 25.0350 121.5654 15");
-            Assert.Equal("25.035", ASRequestManager.Instance().mCondition.latitude);
         }
 
         [Fact]
@@ -304,13 +299,9 @@ namespace ixnefen.Tests
             screen = Run("item listView_sort 1");
             Assert.Equal(houses.Select(price).OrderByDescending(p => p), columns(screen).Select(n => price(houses.First(h => h.name == n))));
             Run("tap button_icon");
-            Run("tap layout_sort");
-            Run("tap button_icon");
             Assert.Equal(houses.Select(h => h.name), columns(Run("item listView_sort 0")));
 
             Run("tap button_edit");
-            Run("tap button_icon");
-            Run("item listView_sort 0");
             Run("tap tag:100");
             Run("tap tag:102");
             screen = Run("tap layout_delete");

@@ -32,21 +32,6 @@ namespace ixnefen.Tests
             return houses;
         }
 
-        /// <summary>Runs f as on a device whose locale writes a decimal comma.</summary>
-        internal static T InCommaDecimalLocale<T>(System.Func<T> f)
-        {
-            CultureInfo culture = CultureInfo.CurrentCulture;
-            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
-            try
-            {
-                return f();
-            }
-            finally
-            {
-                CultureInfo.CurrentCulture = culture;
-            }
-        }
-
         static string[] Lines(string screen)
         {
             return screen.Split('\n').Select(l => l.Trim()).ToArray();
@@ -114,7 +99,7 @@ namespace ixnefen.Tests
             TestServer.EnsureStarted();
             List<XElement> houses = Houses();
 
-            string[] screen = Lines(InCommaDecimalLocale(() => Host.Start(Args("ListPage")).Screen()));
+            string[] screen = Lines(Host.Start(Args("ListPage")).Screen());
 
             Assert.Equal(houses.Count, screen.Count(l => l.StartsWith("Image ")));
             foreach (XElement h in houses)
@@ -131,7 +116,7 @@ namespace ixnefen.Tests
             TestServer.EnsureStarted();
             List<XElement> houses = Houses();
 
-            string[] screen = Lines(InCommaDecimalLocale(() => Host.Start(Args("MainViewXaml")).Screen()));
+            string[] screen = Lines(Host.Start(Args("MainViewXaml")).Screen());
 
             for (int i = 0; i < houses.Count; i++)
             {

@@ -1,5 +1,6 @@
 extern alias formshost;
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
@@ -25,6 +26,21 @@ namespace ixnefen.Tests
             return port;
         }
 
+        /// <summary>Runs f as on a device whose locale writes a decimal comma.</summary>
+        static T InCommaDecimalLocale<T>(Func<T> f)
+        {
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                return f();
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+        }
+
         [Fact]
         public void ANameIsPinnedOnceUntilTheListDropsItPast150()
         {
@@ -34,7 +50,7 @@ namespace ixnefen.Tests
             worker.DoWork(Lat, Lon);
             int houses = worker.map.Pins.Count;
             Assert.True(houses >= 2);
-            Worker inCommaLocale = FormsAppTests.InCommaDecimalLocale(() => { Worker w = new Worker { map = new CustomMap() }; w.DoWork(Lat, Lon); return w; });
+            Worker inCommaLocale = InCommaDecimalLocale(() => { Worker w = new Worker { map = new CustomMap() }; w.DoWork(Lat, Lon); return w; });
             Assert.Equal(worker.map.Pins.Select(p => p.Position), inCommaLocale.map.Pins.Select(p => p.Position));
 
             for (int i = 0; i < 160; i++)
