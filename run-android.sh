@@ -8,7 +8,7 @@ set -euo pipefail
 cd "$(dirname "$0")"
 . stubs/server/ensure-running.sh
 runner=stubs/DroidRunner/bin/Debug/net10.0/DroidRunner.dll
-if stale "$runner" stubs/DroidRunner stubs/Android 002_ixnefenDroid 001_ixnefen stubs/Xamarin.Forms.Maps stubs/settings Directory.Build.props; then
+if stale "$runner" stubs/DroidRunner stubs/Android ixnefen.Droid ixnefen stubs/Xamarin.Forms.Maps stubs/settings Directory.Build.props; then
     dotnet build -v q stubs/DroidRunner >&2
 fi
 ensure_server

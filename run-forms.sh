@@ -7,7 +7,7 @@ cd "$(dirname "$0")"
 if [ $# -lt 2 ]; then echo "usage: $0 LAT LON [ListPage|MainViewXaml]" >&2; exit 2; fi
 . stubs/server/ensure-running.sh
 host=stubs/FormsHost/bin/Debug/net10.0/FormsHost.dll
-if stale "$host" stubs/FormsHost 001_ixnefen stubs/Xamarin.Forms.Maps stubs/settings Directory.Build.props; then
+if stale "$host" stubs/FormsHost ixnefen stubs/Xamarin.Forms.Maps stubs/settings Directory.Build.props; then
     dotnet build -v q stubs/FormsHost >&2
 fi
 ensure_server
