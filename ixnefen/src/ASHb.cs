@@ -67,10 +67,7 @@ namespace ixnefen
 
             if (count > 0)
             {
-                double avgLati = latitude / count;
-                double avgLongi = longitude / count;
-
-                position = new Position(avgLati, avgLongi);
+                position = new Position(latitude / count, longitude / count);
             }
         }
     }
@@ -617,12 +614,11 @@ namespace ixnefen
             store.mail = dict["store_mail"];
 
 
-            string pictures = dict["pictures"];
-            string[] picArr = pictures.Split(new string[] { " " }, StringSplitOptions.None);
+            string[] picArr = dict["pictures"].Split(new string[] { " " }, StringSplitOptions.None);
             foreach (var pic in picArr)
             {
                 if (pic != "")
-                    this.pictures.Add(pic);
+                    pictures.Add(pic);
             }
         }
     }

@@ -76,8 +76,7 @@ namespace ixnefen
         public void SetMenuSearchBadge(int badge)
         {
             mMenuSearchBadge = badge;
-            int total = mMenuSearchBadge + mMenuSuggestBadge;
-            SetMenuBadge(8, total);
+            SetMenuBadge(8, mMenuSearchBadge + mMenuSuggestBadge);
 	    }
 
         public int GetMenuSearchBadge()
@@ -88,8 +87,7 @@ namespace ixnefen
         public void SetMenuSuggestBadge(int badge)
         {
             mMenuSuggestBadge = badge;
-            int total = mMenuSearchBadge + mMenuSuggestBadge;
-            SetMenuBadge(8, total);
+            SetMenuBadge(8, mMenuSearchBadge + mMenuSuggestBadge);
 	    }
 
         public int GetMenuSuggestBadge()
@@ -126,8 +124,7 @@ namespace ixnefen
         public String AddToXmlString(string xmlstring, ASHbHouse house)
         {
             XElement rootElement = XDocument.Parse(xmlstring).Root;
-            XElement houseElement = house.ToElement();
-            rootElement.AddFirst(houseElement);
+            rootElement.AddFirst(house.ToElement());
             return rootElement.ToString();
         }
 
@@ -169,8 +166,7 @@ namespace ixnefen
             {
                 if (node.Element("id").Value == house.uid)
                 {
-                    XElement newElement = house.ToElement();
-                    node.ReplaceWith(newElement);
+                    node.ReplaceWith(house.ToElement());
                     break;
                 }
             }
@@ -209,10 +205,10 @@ namespace ixnefen
                 {
                     if (mHouseList.Count > 0)
                     {
-                        ASHbHouse obj = (ASHbHouse)mHouseList[0];
-                        oldTotalPage = obj.totalPage;
-                        oldPage = obj.page;
-                        oldTotalCount = obj.totalCount;
+                        ASHbHouse firstHouse = (ASHbHouse)mHouseList[0];
+                        oldTotalPage = firstHouse.totalPage;
+                        oldPage = firstHouse.page;
+                        oldTotalCount = firstHouse.totalCount;
                     }
                     if (pageNode != null)
                     {
@@ -556,8 +552,8 @@ namespace ixnefen
 
         private string ReplaceHexadecimalSymbols(string txt)
         {
-            string r = "[\x00-\x08\x0B\x0C\x0E-\x1F\x26]";
-            return Regex.Replace(txt, r, "", RegexOptions.IgnoreCase);
+            string pattern = "[\x00-\x08\x0B\x0C\x0E-\x1F\x26]";
+            return Regex.Replace(txt, pattern, "", RegexOptions.IgnoreCase);
         }
 
         public void DoHbHouseRequestAll(int tag=-1, bool isSingleRegionQuery = false, bool isGetDateGroup = false)
@@ -591,8 +587,7 @@ namespace ixnefen
         {
             try
             {
-                DateTime currentTime = System.DateTime.Now;
-                string formatDateTime = string.Format("{0:yyyyMMddHHmmss}", currentTime);
+                string formatDateTime = string.Format("{0:yyyyMMddHHmmss}", System.DateTime.Now);
                 string requestXML = "<?xml version=\"1.0\" encoding=\"UTF-8\"?>";
                 requestXML += "<query tag=\"GetObjectsById" + formatDateTime + "\">";
                 requestXML += "<name>GetObjectsById</name>";
@@ -631,14 +626,14 @@ namespace ixnefen
                         XElement totalPageNode = rootElement.Element("totalPage");
                         XElement pageNode = rootElement.Element("page");
                         XElement totalCountNode = rootElement.Element("totalCount");
-                        IEnumerable<XElement> node = rootElement.Element("objects").Elements("object");
+                        IEnumerable<XElement> nodes = rootElement.Element("objects").Elements("object");
                         if (fromSaleRentType == "")
                         {
-                            parseHouse(node, totalPageNode, pageNode, totalCountNode, true);
+                            parseHouse(nodes, totalPageNode, pageNode, totalCountNode, true);
                         }
                         else
                         {
-                            parseHouse(node, totalPageNode, pageNode, totalCountNode, false);
+                            parseHouse(nodes, totalPageNode, pageNode, totalCountNode, false);
                         }
                         if (isGetDateGroup)
                         {
@@ -684,8 +679,7 @@ namespace ixnefen
                         {
                             if (fromSaleRentType == "sale")
                             {
-                                string requestXML2 = BuildXmlString(isSingleRegionQuery, "rent");
-                                GetResponseString(requestXML2, tag, isGetDateGroup, "rent");
+                                GetResponseString(BuildXmlString(isSingleRegionQuery, "rent"), tag, isGetDateGroup, "rent");
                             }
                             else
                             {
@@ -764,8 +758,8 @@ namespace ixnefen
                         string strXml = response.Content.ReadAsStringAsync().Result;
                         strXml = strXml.Replace("&", "");
                         strXml = ReplaceHexadecimalSymbols(strXml);
-                        IEnumerable<XElement> node = XDocument.Parse(strXml).Root.Element("transactedObjects").Elements("transactedObject");
-                        parseHouse(node,null, null, null, true);
+                        IEnumerable<XElement> nodes = XDocument.Parse(strXml).Root.Element("transactedObjects").Elements("transactedObject");
+                        parseHouse(nodes,null, null, null, true);
                         MessagingCenter.Send(this, Consts.N_GET_HOUSES_OK, mHouseList);
                         MessagingCenter.Send(this, Consts.N_GET_HOUSES_REQUEST_TAG, tag);
                 }
@@ -819,9 +813,9 @@ namespace ixnefen
                     string strXml = response.Content.ReadAsStringAsync().Result;
                     strXml = strXml.Replace("&", "");
                     strXml = ReplaceHexadecimalSymbols(strXml);
-                    IEnumerable<XElement> node = XDocument.Parse(strXml).Root.Element("stores").Elements("store");
+                    IEnumerable<XElement> nodes = XDocument.Parse(strXml).Root.Element("stores").Elements("store");
                     mShopList.Clear();
-                    foreach (XElement item in node)
+                    foreach (XElement item in nodes)
                     {
                         ASHbStore shop = new ASHbStore();
                         shop.parse(item);
@@ -969,7 +963,7 @@ namespace ixnefen
             {
 	        }
         }
-        private async Task<string> GetAppointmentResponseString(string name, string sex, string phone, string deviceID, string uid, string consts_name)
+        private async Task<string> GetAppointmentResponseString(string name, string sex, string phone, string deviceID, string uid, string messageName)
         {
             try
             {
@@ -991,7 +985,7 @@ namespace ixnefen
                 var response = await client.PostAsync (Consts.HOST_01 + "/appoint/", content);
                 result = response.Content.ReadAsStringAsync().Result;
 
-                MessagingCenter.Send(this, consts_name, result);
+                MessagingCenter.Send(this, messageName, result);
             }
             catch (Exception)
             {
@@ -1003,8 +997,7 @@ namespace ixnefen
         {
             try
             {
-                DateTime currentTime = System.DateTime.Now;
-                string formatDateTime = string.Format("{0:yyyyMMddHHmmss}", currentTime);
+                string formatDateTime = string.Format("{0:yyyyMMddHHmmss}", System.DateTime.Now);
                 string requestXML = "<?xml version=\"1.0\" encoding=\"UTF-8\"?>\n" +
                              "<query tag=\"" + queryName + formatDateTime + "\">" +
                              "<deviceID>" + deviceID + "</deviceID>" +
@@ -1038,7 +1031,7 @@ namespace ixnefen
                     strXml = strXml.Replace("&", "");
                     strXml = ReplaceHexadecimalSymbols(strXml);
                     IEnumerable<XElement> nodes = XDocument.Parse(strXml).Root.Element("notifyObjects").Elements("notifyObject");
-                    List<ASNotification> notifytList = new List<ASNotification>();
+                    List<ASNotification> notificationList = new List<ASNotification>();
                     foreach (XElement node in nodes)
                     {
                         ASNotification notification = new ASNotification();
@@ -1047,14 +1040,14 @@ namespace ixnefen
                         notification.type = node.Element("type").Value;
                         notification.date = node.Element("date").Value;
                         notification.title = node.Element("title").Value;
-                        XElement xElement = node.Element("thumbnail");
-                        if (xElement != null)
+                        XElement thumbnailNode = node.Element("thumbnail");
+                        if (thumbnailNode != null)
                         {
-                            notification.thumbnail = xElement.Value;
+                            notification.thumbnail = thumbnailNode.Value;
                         }
-                        notifytList.Add(notification);
+                        notificationList.Add(notification);
                     }
-                    MessagingCenter.Send(this, Consts.N_GET_NOTIFY_OBJECT, notifytList);
+                    MessagingCenter.Send(this, Consts.N_GET_NOTIFY_OBJECT, notificationList);
                 }
                 else
                 {
@@ -1073,8 +1066,7 @@ namespace ixnefen
         {
             try
             {
-                DateTime currentTime = System.DateTime.Now;
-                string formatDateTime = string.Format("{0:yyyyMMddHHmmss}", currentTime);
+                string formatDateTime = string.Format("{0:yyyyMMddHHmmss}", System.DateTime.Now);
                 string requestXML = "<?xml version=\"1.0\" encoding=\"UTF-8\"?>\n" +
                              "<query tag=\"" + queryName + formatDateTime + "\">" +
                              "<name>" + queryName + "</name>" +
@@ -1136,8 +1128,7 @@ namespace ixnefen
         {
             try
             {
-                DateTime currentTime = System.DateTime.Now;
-                string formatDateTime = string.Format("{0:yyyyMMddHHmmss}", currentTime);
+                string formatDateTime = string.Format("{0:yyyyMMddHHmmss}", System.DateTime.Now);
                 string requestXML = "<?xml version=\"1.0\" encoding=\"UTF-8\"?>" +
                              "<query tag=\"GetObjectsById" + formatDateTime + "\">" +
                              "<name>GetObjectsById</name>" +
@@ -1195,8 +1186,7 @@ namespace ixnefen
         {
             try
             {
-                DateTime currentTime = System.DateTime.Now;
-                string formatDateTime = string.Format("{0:yyyyMMddHHmmss}", currentTime);
+                string formatDateTime = string.Format("{0:yyyyMMddHHmmss}", System.DateTime.Now);
                 string requestXML = "<?xml version=\"1.0\" encoding=\"UTF-8\"?>" +
                              "<query tag=\"GetVRLinkByObject" + formatDateTime + "\">" +
                              "<name>GetVRLinkByObject</name>" +
@@ -1277,51 +1267,49 @@ namespace ixnefen
                     foreach (JsonObject node in json)
                     {
                         ASActivity activity = new ASActivity();
-                        if (((JsonValue)node).ContainsKey("activityId"))
+                        if (node.ContainsKey("activityId"))
                         {
-                            activity.activityId = ((JsonValue)node["activityId"]).ToString();
+                            activity.activityId = node["activityId"].ToString();
                         }
-                        if (((JsonValue)node).ContainsKey("activityId2"))
+                        if (node.ContainsKey("activityId2"))
                         {
-                            activity.activityId2 = (string)((JsonValue)node["activityId2"]);
+                            activity.activityId2 = (string)node["activityId2"];
                         }
-                        if (((JsonValue)node).ContainsKey("name"))
+                        if (node.ContainsKey("name"))
                         {
-                            activity.name = (string)((JsonValue)node["name"]);
+                            activity.name = (string)node["name"];
                         }
-                        if (((JsonValue)node).ContainsKey("date"))
+                        if (node.ContainsKey("date"))
                         {
-                            activity.date = (string)((JsonValue)node["date"]);
+                            activity.date = (string)node["date"];
                         }
-                        if (((JsonValue)node).ContainsKey("time"))
+                        if (node.ContainsKey("time"))
                         {
-                            activity.time = (string)((JsonValue)node["time"]);
+                            activity.time = (string)node["time"];
                         }
-                        if (((JsonValue)node).ContainsKey("address"))
+                        if (node.ContainsKey("address"))
                         {
-                            activity.address = (string)((JsonValue)node["address"]);
+                            activity.address = (string)node["address"];
                         }
-                        if (((JsonValue)node).ContainsKey("intro"))
+                        if (node.ContainsKey("intro"))
                         {
-                            activity.introduction = (string)((JsonValue)node["intro"]);
+                            activity.introduction = (string)node["intro"];
                         }
-                        if (((JsonValue)node).ContainsKey("registration"))
+                        if (node.ContainsKey("registration"))
                         {
-                            activity.registration_website = (string)((JsonValue)node["registration"]);
+                            activity.registration_website = (string)node["registration"];
                         }
-                        if (((JsonValue)node).ContainsKey("youtube"))
+                        if (node.ContainsKey("youtube"))
                         {
-                            activity.youtube_url = (string)((JsonValue)node["youtube"]);
+                            activity.youtube_url = (string)node["youtube"];
                         }
-                        if (((JsonValue)node).ContainsKey("thumb_url"))
+                        if (node.ContainsKey("thumb_url"))
                         {
-                            var value = ((JsonValue)node["thumb_url"]);
-                            activity.thumb_url = Consts.BASE_URL_STRING_2 + (string)value;
+                            activity.thumb_url = Consts.BASE_URL_STRING_2 + (string)node["thumb_url"];
                         }
-                        if (((JsonValue)node).ContainsKey("pic_url"))
+                        if (node.ContainsKey("pic_url"))
                         {
-                            var value = ((JsonValue)node["pic_url"]);
-                            activity.pic_url = Consts.BASE_URL_STRING_2 + (string)value;
+                            activity.pic_url = Consts.BASE_URL_STRING_2 + (string)node["pic_url"];
                         }
                         activities.Add(activity);
                     }
@@ -1367,7 +1355,7 @@ namespace ixnefen
                 {
                     string strJson = response.Content.ReadAsStringAsync().Result;
                     var json = JsonValue.Parse(strJson);
-                    if(((JsonValue)json["status"]).ToString() == "1")
+                    if(json["status"].ToString() == "1")
                     {
                         MessagingCenter.Send(this, Consts.N_GET_SEARCH_SETTINGS_OK, json);
 
@@ -1437,7 +1425,7 @@ namespace ixnefen
                 {
                     string strJson = response.Content.ReadAsStringAsync().Result;
                     var json = JsonValue.Parse(strJson);
-                    if (((JsonValue)json["status"]).ToString() == "1")
+                    if (json["status"].ToString() == "1")
                     {
                         MessagingCenter.Send(this, Consts.N_SET_SEARCH_SETTINGS_OK);
                     }
@@ -1488,7 +1476,7 @@ namespace ixnefen
                 {
                     string strJson = response.Content.ReadAsStringAsync().Result;
                     var json = JsonValue.Parse(strJson);
-                    if (((JsonValue)json["status"]).ToString() == "1")
+                    if (json["status"].ToString() == "1")
                     {
                         MessagingCenter.Send(this, Consts.N_SET_USER_QUERY_OK);
                     }
@@ -1541,7 +1529,7 @@ namespace ixnefen
                 {
                     string strJson = response.Content.ReadAsStringAsync().Result;
                     var json = JsonValue.Parse(strJson);
-                    if (((JsonValue)json["status"]).ToString() == "1")
+                    if (json["status"].ToString() == "1")
                     {
                         MessagingCenter.Send(this, Consts.N_SET_NOTIFICATION_SUBSCRIBED_OK);
                     }
@@ -1589,7 +1577,7 @@ namespace ixnefen
                 {
                     string strJson = response.Content.ReadAsStringAsync().Result;
                     var json = JsonValue.Parse(strJson);
-                    if (((JsonValue)json["status"]).ToString() == "1")
+                    if (json["status"].ToString() == "1")
                     {
                         JsonValue output = json["output"];
 
@@ -1601,8 +1589,7 @@ namespace ixnefen
                         {
                             mMenuSuggestBadge = (int)output["unread_obj_count_suggest"];
                         }
-                        int total = mMenuSearchBadge + mMenuSuggestBadge;
-                        SetMenuBadge(8, total);
+                        SetMenuBadge(8, mMenuSearchBadge + mMenuSuggestBadge);
 
                         MessagingCenter.Send(this, Consts.N_GET_NOTIFICATION_SUBSCRIBED_OK, json);
                         MessagingCenter.Send(this, Consts.N_MENU_NOTIFY_DATA_SET_CHANGED);
@@ -1653,7 +1640,7 @@ namespace ixnefen
                 {
                     string strJson = response.Content.ReadAsStringAsync().Result;
                     var json = JsonValue.Parse(strJson);
-                    if (((JsonValue)json["status"]).ToString() == "1")
+                    if (json["status"].ToString() == "1")
                     {
                         if (target == "search")
                         {
@@ -1768,25 +1755,25 @@ namespace ixnefen
                     }
                     else
                     {
-                        var list_Str1 = new string[] { "住宅", "辦公", "店面", "農舍", "廠房", "住商", "車位", "土地", "其他" };
-                        var list_Str2 = new string[] { "O", "B", "C","D", "K", "A", "H","I", "J"};
-                        for (int i=0; i< list_Str1.Length; i++)
+                        var objUseNames = new string[] { "住宅", "辦公", "店面", "農舍", "廠房", "住商", "車位", "土地", "其他" };
+                        var objUseCodes = new string[] { "O", "B", "C","D", "K", "A", "H","I", "J"};
+                        for (int i=0; i< objUseNames.Length; i++)
                         {
-                            if(data.objuse == list_Str1[i])
+                            if(data.objuse == objUseNames[i])
                             {
-                                str = str + "&objUse=" + list_Str2[i];
+                                str = str + "&objUse=" + objUseCodes[i];
                                 break;
                             }
                         }
                     }
 
-                    var list_Str3 = new string[] { "無電梯公寓", "電梯大樓", "透天", "別墅", "土地", "其他" };
-                    var list_Str4 = new string[] { "C", "B", "G","E", "I", "O" };
-                    for (int i = 0; i < list_Str3.Length; i++)
+                    var objTypeNames = new string[] { "無電梯公寓", "電梯大樓", "透天", "別墅", "土地", "其他" };
+                    var objTypeCodes = new string[] { "C", "B", "G","E", "I", "O" };
+                    for (int i = 0; i < objTypeNames.Length; i++)
                     {
-                        if (data.objtype == list_Str3[i])
+                        if (data.objtype == objTypeNames[i])
                         {
-                            str = str + "&objType=" + list_Str4[i];
+                            str = str + "&objType=" + objTypeCodes[i];
                             break;
                         }
                     }
@@ -1901,10 +1888,8 @@ namespace ixnefen
         {
             try { 
                 var httpClient = new HttpClient();
-                var url = Consts.SUGGEST_OBJS_URL;
-                UriBuilder builder = new UriBuilder(url);
-                string queryString = createQueryString(condition);
-                builder.Query = queryString;
+                UriBuilder builder = new UriBuilder(Consts.SUGGEST_OBJS_URL);
+                builder.Query = createQueryString(condition);
                 
                 var response = await httpClient.PostAsync(builder.ToString(), null);
                 if (response.IsSuccessStatusCode)
@@ -2170,8 +2155,7 @@ namespace ixnefen
         {
             try
             {
-                var uidsJoinString = string.Join(",", uids.ToArray());
-                GetHTMLStringAsync(uidsJoinString);
+                GetHTMLStringAsync(string.Join(",", uids.ToArray()));
             }
             catch (Exception)
             {
@@ -2296,10 +2280,9 @@ namespace ixnefen
                 {
                     string strJson = response.Content.ReadAsStringAsync().Result;
                     var json = JsonValue.Parse(strJson);
-                    if (((JsonValue)json["status"]).ToString() == "1")
+                    if (json["status"].ToString() == "1")
                     {
-                        JsonValue newVersion = json["store_ver"];
-                        MessagingCenter.Send(this, Consts.N_GET_GREATE_HOME_VERSION_FROM_GOOGLE_PLAY_STORE_OK, (string)newVersion);
+                        MessagingCenter.Send(this, Consts.N_GET_GREATE_HOME_VERSION_FROM_GOOGLE_PLAY_STORE_OK, (string)json["store_ver"]);
                     }
                     else
                     {

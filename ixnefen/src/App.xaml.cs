@@ -21,14 +21,14 @@ namespace ixnefen
 
             MainPage = new MainPageCS(0, 0);
         }
-        public App(double i, double j)
+        public App(double latitude, double longitude)
         {
             // Loads App.xaml resources before the main page is built.
             InitializeComponent();
 
 
-            // i and j pass through unchanged, in this order.
-            MainPage = new MainPageCS(i, j);
+            // latitude and longitude pass through unchanged, in this order.
+            MainPage = new MainPageCS(latitude, longitude);
         }
 
 

@@ -16,21 +16,21 @@ namespace ixnefen
 
         HttpClient client;
 
-        public ListPage(double i, double j)
+        public ListPage(double latitude, double longitude)
 
         {
             client = new HttpClient();
 
-            // i and j are inserted with the invariant number format, so the coordinates keep a
+            // latitude and longitude are inserted with the invariant number format, so the coordinates keep a
             // decimal point in every locale. The distance, transaction type and price range are
             // fixed for every query.
-            string text1 = "<query tag=\"23434567\"><name>GetObjectsByLoaction</name><conditions><condition name=\"latitude\">" + i.ToString(CultureInfo.InvariantCulture) + "</condition><condition name=\"longitude\">" + j.ToString(CultureInfo.InvariantCulture) + "</condition><condition name=\"distance\">500</condition><condition name=\"transactionType\">sale</condition><condition name=\"priceStart\">0</condition><condition name=\"priceEnd\">不拘</condition></conditions></query>";
+            string queryXml = "<query tag=\"23434567\"><name>GetObjectsByLoaction</name><conditions><condition name=\"latitude\">" + latitude.ToString(CultureInfo.InvariantCulture) + "</condition><condition name=\"longitude\">" + longitude.ToString(CultureInfo.InvariantCulture) + "</condition><condition name=\"distance\">500</condition><condition name=\"transactionType\">sale</condition><condition name=\"priceStart\">0</condition><condition name=\"priceEnd\">不拘</condition></conditions></query>";
 
             // 送出的參數
             var postData = new List<KeyValuePair<string, string>>();
             // The XML query travels as a single form field named param1, so the service receives
             // it form-encoded rather than as a raw XML body.
-            postData.Add(new KeyValuePair<string, string>("param1", text1));
+            postData.Add(new KeyValuePair<string, string>("param1", queryXml));
 
             // 建立 HttpContent，並包含上述 XML 字串參數；編碼為 UTF-8
             HttpContent content = new FormUrlEncodedContent(postData);
@@ -48,8 +48,7 @@ namespace ixnefen
 
             // Objects are read only from objects elements directly under the root, so a response
             // without them yields an empty sequence and no loop passes.
-            var objectsElements = doc.Root.Elements("objects");
-            var objectElements = objectsElements.Elements("object");
+            var objectElements = doc.Root.Elements("objects").Elements("object");
 
 
             var houses = new StackLayout();
@@ -61,14 +60,14 @@ namespace ixnefen
                     // throws, so every object must carry all eight tags.
                     var objectName = objectElement.Element("name");
                     var objectPrice = objectElement.Element("totalPrice");
-                    var objectAge = objectElement.Element("floorSpace");
+                    var objectFloorSpace = objectElement.Element("floorSpace");
                     var objectLayout = objectElement.Element("layout");
                     var objectAddress = objectElement.Element("address");
                     var objectLongitude = objectElement.Element("longitude");
                     var objectLatitude = objectElement.Element("latitude");
                     var objectPic = objectElement.Element("thumbnail");
 
-                    var pic_string = (String)objectPic.Value;
+                    var pic_string = objectPic.Value;
                     // The thumbnail must be an absolute URI, or the Uri constructor throws and the
                     // whole page fails to build.
                     Xamarin.Forms.Image masterImage = new Xamarin.Forms.Image()
@@ -80,31 +79,31 @@ namespace ixnefen
                     };
                     Label name_Label = new Label
                     {
-                        Text = (String)objectName.Value,
+                        Text = objectName.Value,
                     };
                     Label price_Label = new Label
                     {
-                        Text = (String)objectPrice.Value,
+                        Text = objectPrice.Value,
                     };
-                    Label age_Label = new Label
+                    Label floorSpace_Label = new Label
                     {
-                        Text = (String)objectAge.Value,
+                        Text = objectFloorSpace.Value,
                     };
                     Label layout_Label = new Label
                     {
-                        Text = (String)objectLayout.Value,
+                        Text = objectLayout.Value,
                     };
                     Label address_Label = new Label
                     {
-                        Text = (String)objectAddress.Value,
+                        Text = objectAddress.Value,
                     };
                     Label longitude_Label = new Label
                     {
-                        Text = (String)objectLongitude.Value,
+                        Text = objectLongitude.Value,
                     };
                     Label latitude_Label = new Label
                     {
-                        Text = (String)objectLatitude.Value,
+                        Text = objectLatitude.Value,
                     };
                     var stackLayout = new StackLayout
                     {
@@ -112,7 +111,7 @@ namespace ixnefen
                             masterImage,
                             name_Label,
                             price_Label,
-                            age_Label,
+                            floorSpace_Label,
                             layout_Label,
                             address_Label,
                             longitude_Label,

@@ -16,19 +16,19 @@ namespace ixnefen
         HttpClient client;// Http 連線物件
         double lat, lon;
 
-        public MainPageCS(double i, double j)
+        public MainPageCS(double latitude, double longitude)
         {
             
             client = new HttpClient();
-            lat = i;
-            lon = j;
+            lat = latitude;
+            lon = longitude;
 
             masterPage = new MasterPageCS();
             Flyout = masterPage;
 
-            // The start page is the map centred on i and j, and the menu later replaces it rather
+            // The start page is the map centred on latitude and longitude, and the menu later replaces it rather
             // than pushing onto it.
-            Detail = new NavigationPage(new MapPage(i, j))
+            Detail = new NavigationPage(new MapPage(latitude, longitude))
             {
                 BarTextColor = Color.White,
             };

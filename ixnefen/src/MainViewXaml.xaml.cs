@@ -14,17 +14,18 @@ namespace ixnefen
 	{
 		public ObservableCollection<VeggieViewModel> veggies { get; set; }
 		HttpClient client = new HttpClient();
-		public MainViewXaml(double i, double j)
+		public MainViewXaml(double centerLatitude, double centerLongitude)
 		{
 			
 			InitializeComponent();
 			veggies = new ObservableCollection<VeggieViewModel>();
-			// i and j are joined into the query as latitude and longitude using the invariant
-			// number format; the search radius is 500 and only sale listings are asked for.
-			string param01 = "<query tag=\"23434567\"><name>GetObjectsByLoaction</name><conditions><condition name=\"latitude\">" + i.ToString(CultureInfo.InvariantCulture) + "</condition>" + "<condition name=\"longitude\">" + j.ToString(CultureInfo.InvariantCulture) + "</condition><condition name=\"distance\">500</condition><condition name=\"transactionType\">sale</condition><condition name=\"priceStart\">0</condition><condition name=\"priceEnd\">不拘</condition></conditions></query>";
+			// centerLatitude and centerLongitude are joined into the query as latitude and
+			// longitude using the invariant number format; the search radius is 500 and only sale
+			// listings are asked for.
+			string queryXml = "<query tag=\"23434567\"><name>GetObjectsByLoaction</name><conditions><condition name=\"latitude\">" + centerLatitude.ToString(CultureInfo.InvariantCulture) + "</condition>" + "<condition name=\"longitude\">" + centerLongitude.ToString(CultureInfo.InvariantCulture) + "</condition><condition name=\"distance\">500</condition><condition name=\"transactionType\">sale</condition><condition name=\"priceStart\">0</condition><condition name=\"priceEnd\">不拘</condition></conditions></query>";
 			
 			var postData = new List<KeyValuePair<string, string>>();
-			postData.Add(new KeyValuePair<string, string>("param1", param01));
+			postData.Add(new KeyValuePair<string, string>("param1", queryXml));
 			var content = new FormUrlEncodedContent(postData);
 			// The constructor blocks on .Result until the server replies, so the page cannot be
 			// created or shown before the request finishes, and a failed request throws out of the

@@ -15,21 +15,18 @@ namespace ixnefen
         public CustomMap map { get; set; }
 
         HttpClient client;
-        public MapPage(double i, double j)
+        public MapPage(double latitude, double longitude)
 		{
         
             client = new HttpClient();
             list = new List<string>();
 
-            Button mbut = new Button
+            MainButton = new Button
             {
                 VerticalOptions = LayoutOptions.End,
                 Text = "Click Me",
                 
             };
-
-
-            MainButton = mbut;
 
             this.Title = "示範不動產";
 
@@ -56,11 +53,11 @@ namespace ixnefen
             rel.Children.Add(myRelativeLayout);
             Content = rel;
 
-            getmapob(i, j);
+            getmapob(latitude, longitude);
 
 
           map.MoveToRegion(MapSpan.FromCenterAndRadius(
-                   new Position(i, j),
+                   new Position(latitude, longitude),
                    Distance.FromKilometers(0.3)));
 
             map.PropertyChanged += (sender, e) =>
@@ -95,9 +92,9 @@ namespace ixnefen
             };
           
         }
-        public void getmapob(double i, double j)
+        public void getmapob(double latitude, double longitude)
         {
-            new Worker { map = map }.DoWork(i, j);
+            new Worker { map = map }.DoWork(latitude, longitude);
 
 
         }
@@ -106,7 +103,7 @@ namespace ixnefen
        
         int selcetcount;
 
-        private void cl()
+        private void trimList()
         {
             // Keep only the newest 150 entries by dropping from the front; 160 entries lose the
             // first 10.
@@ -115,8 +112,7 @@ namespace ixnefen
                 int count = list.Count - 150;
                 for (int i = 0; i < count; i++)
                 {
-                    string ts = list[0];
-                    list.Remove(ts);
+                    list.Remove(list[0]);
                 }
 
 

@@ -23,23 +23,21 @@ namespace ixnefen
         /// </summary>
         public Controls.CustomMap map { get; set; }
         //開始進行通訊工作
-        public void DoWork(double i,double j)
+        public void DoWork(double latitude,double longitude)
         {
-            // i is the latitude and j is the longitude, as used in the query and in the Position
-            // below.
-            getmapob(i,j);      
+            getmapob(latitude,longitude);      
         }
         /// <summary>
         /// One client is kept and reused for every request this worker makes.
         /// </summary>
         HttpClient client = new HttpClient();
-        public void getmapob(double i,double j)
+        public void getmapob(double centerLatitude,double centerLongitude)
         {
-            string XML = "<query tag=\"23434567\">" +
+            string queryXml = "<query tag=\"23434567\">" +
                 "<name>GetObjectsByLoaction</name>" +
                 "<conditions>" +
-                    "<condition name=\"latitude\">"+i.ToString(CultureInfo.InvariantCulture)+"</condition>" +
-                    "<condition name=\"longitude\">"+j.ToString(CultureInfo.InvariantCulture)+ "</condition>" +
+                    "<condition name=\"latitude\">"+centerLatitude.ToString(CultureInfo.InvariantCulture)+"</condition>" +
+                    "<condition name=\"longitude\">"+centerLongitude.ToString(CultureInfo.InvariantCulture)+ "</condition>" +
                     "<condition name=\"distance\">500</condition>" +
                     "<condition name=\"transactionType\">sale</condition>" +
                     "<condition name=\"priceStart\">0</condition>" +
@@ -49,14 +47,14 @@ namespace ixnefen
 
             var formContent = new FormUrlEncodedContent(new[]
             {
-             new KeyValuePair<string, string>("param1", XML),
+             new KeyValuePair<string, string>("param1", queryXml),
             });
 
             // Blocks until the server answers. A failed request or unparsable reply throws here,
             // before any pin is added.
-            var response2 = client.PostAsync(Consts.HOST_01, formContent).Result;
-            var response_data2 = response2.Content.ReadAsStringAsync().Result;
-            XDocument xRoot = XDocument.Parse(response_data2);
+            var response = client.PostAsync(Consts.HOST_01, formContent).Result;
+            var responseData = response.Content.ReadAsStringAsync().Result;
+            XDocument xRoot = XDocument.Parse(responseData);
 
             // Only object elements under objects under the root are read; if there are none, no
             // pins are added.
@@ -70,8 +68,7 @@ namespace ixnefen
                 string longitude = item.Element("longitude").Value;
                 string latitude = item.Element("latitude").Value;
                 // The name is the only key, so two homes with the same name get a single pin.
-                Boolean flag = addString(name);
-                if (!flag)
+                if (!addString(name))
                 {
                     // Throws on text that is not a number, which stops the remaining objects and
                     // the map move.
@@ -94,9 +91,9 @@ namespace ixnefen
                     map.Pins.Add(pin.Pin);
                 }
             }
-            map.MoveToRegion(MapSpan.FromCenterAndRadius(new Position(i, j), Distance.FromKilometers(0.3)));
+            map.MoveToRegion(MapSpan.FromCenterAndRadius(new Position(centerLatitude, centerLongitude), Distance.FromKilometers(0.3)));
             // Trimming runs after the whole batch, so the list can pass 150 during a loop.
-            cl();
+            trimList();
         }
 
         List<String> list = new List<string>();//存放唯一值list
@@ -104,14 +101,13 @@ namespace ixnefen
         /// Drops the oldest names from the front. For example, 160 entries lose the first 10. Names
         /// dropped here can be pinned again later.
         /// </summary>
-        private void cl() {
+        private void trimList() {
             if (list.Count > 150)
             {
                 int count = list.Count - 150;
                 for (int i = 0; i < count; i++)
                 {
-                    String s = list[0];
-                    list.Remove(s);
+                    list.Remove(list[0]);
                 }
             }            
         }
