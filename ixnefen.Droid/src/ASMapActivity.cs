@@ -240,8 +240,7 @@ namespace ixnefen.Droid
             if (resultCode == Result.Ok && requestCode == REQUEST_CODE_FROM_QUERY)
             {
                 isOnResumeRefresh = false;
-                bool isQuery = data.GetBooleanExtra("isQuery", false);
-                if (isQuery) {
+                if (data.GetBooleanExtra("isQuery", false)) {
                     CallIxneFenRequest();
                 }
             }
@@ -450,8 +449,7 @@ namespace ixnefen.Droid
                 View v = sender as View;
                 switch (v.Id) {
                 case Resource.Id.map_bar_radio_button_03:
-                    bool isDrawerOpen = mDrawer.IsDrawerOpen(mMenuView);
-                    if (isDrawerOpen) {
+                    if (mDrawer.IsDrawerOpen(mMenuView)) {
                         mDrawer.CloseDrawer(mMenuView);
                     }
                     else {
@@ -616,11 +614,11 @@ namespace ixnefen.Droid
             new Thread(async () => {
                 try {
                     Geocoder geo = new Geocoder(this, Locale.TraditionalChinese);
-                    IList<Android.Locations.Address> loc = await geo.GetFromLocationNameAsync(address, 1);
+                    IList<Android.Locations.Address> addresses = await geo.GetFromLocationNameAsync(address, 1);
                     // With no geocoding match, or no geocoder, the map stays where it is and no
                     // request is sent.
-                    if (loc != null && loc.Count > 0) {
-                        Android.Locations.Address adr = loc[0];
+                    if (addresses != null && addresses.Count > 0) {
+                        Android.Locations.Address adr = addresses[0];
                         LatLng latlng = new LatLng(adr.Latitude, adr.Longitude);
                         RunOnUiThread(() => {
                             MapMoveAndRequest(latlng);
@@ -739,8 +737,7 @@ namespace ixnefen.Droid
                         return;
                     }
                     double lat = 0, lon = 0;
-                    string county = cond.county;
-                    switch (county) {
+                    switch (cond.county) {
                     case "台北市":
                         lat = 25.09108;  lon = 121.55980; break;
                     case "新北市":
@@ -824,8 +821,7 @@ namespace ixnefen.Droid
                 // used whenever GPS has none.
                 Criteria criteria = new Criteria();
                 criteria.Accuracy = Accuracy.Fine;
-                Location netLocation = lm.GetLastKnownLocation(LocationManager.NetworkProvider);
-                return netLocation;
+                return lm.GetLastKnownLocation(LocationManager.NetworkProvider);
             }
             catch (Exception err) {
                 Console.WriteLine(err);
@@ -990,11 +986,11 @@ namespace ixnefen.Droid
                 }
                 view.LayoutParameters = new ViewGroup.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
                 
-                int measuredWidth = 0, measuredHeight = 0;
+                int widthMeasureSpec = 0, heightMeasureSpec = 0;
                 // MeasureSpec value 0 means UNSPECIFIED with size 0, so the view measures to its
                 // wrap-content size; that size is then read back from MeasuredWidth and
                 // MeasuredHeight.
-                view.Measure(measuredWidth, measuredHeight);
+                view.Measure(widthMeasureSpec, heightMeasureSpec);
                 // Laid out at the measured size, which the bitmap below is sized from too.
                 view.Layout(0, 0, view.MeasuredWidth, view.MeasuredHeight);
                 Console.WriteLine("-view = ({0}, {1})", view.MeasuredWidth, view.MeasuredHeight);
@@ -1019,8 +1015,7 @@ namespace ixnefen.Droid
             }
             try {
                 // Distribution show stores
-                bool showStore = ASRequestManager.Instance().mCondition.showStore;
-                if(showStore) {
+                if(ASRequestManager.Instance().mCondition.showStore) {
                     List<ASHb> shopList = ASRequestManager.Instance().GetShopList();
                     // Each store becomes its own red-tipped group and is not clustered.
                     foreach(ASHbStore store in shopList) {
@@ -1058,23 +1053,23 @@ namespace ixnefen.Droid
                         group.type = Consts.GROUP_BY_TRANSACTION;
                     }
                     // グループの範囲内で物件を検索する
-                    foreach(ASHb ex in items) {
+                    foreach(ASHb pin in items) {
                         // A single unparsable coordinate is logged and skipped so the rest of the
                         // scan still runs.
                         try {
-                            double latitude = Convert.ToDouble(ex.latitude);
-                            double longitude = Convert.ToDouble(ex.longitude);
+                            double latitude = Convert.ToDouble(pin.latitude);
+                            double longitude = Convert.ToDouble(pin.longitude);
                             LatLng location = new LatLng(latitude, longitude);
                             // 表示視点に座標に変換する
-                            var aPt = mMap.Projection.ToScreenLocation(location);
-                            int diffX = Math.Abs(itemPt.X - aPt.X);
-                            int diffY = Math.Abs(itemPt.Y - aPt.Y);
+                            var pinPt = mMap.Projection.ToScreenLocation(location);
+                            int diffX = Math.Abs(itemPt.X - pinPt.X);
+                            int diffY = Math.Abs(itemPt.Y - pinPt.Y);
                             double distance = Math.Sqrt(diffX * diffX + diffY * diffY);
                             // Grouping radius is 250 screen pixels from the seed item, so the same
                             // homes fall into fewer groups as the map zooms out and split apart as
                             // it zooms in.
                             if(distance <= 250) {
-                                group.groups.Add(ex);
+                                group.groups.Add(pin);
                             }
                         }
                         catch(Exception err) {
@@ -1108,13 +1103,13 @@ namespace ixnefen.Droid
                 ASHbHouse item = (ASHbHouse)list[index];
                 ((MainApplication)Application).mHouseDetailSimilarArray = list;
                 
-                Intent intent2 = new Intent(this, typeof(ASHouseDetailWebActivity));
-                intent2.PutExtra("HouseID", item.uid);
-                intent2.PutExtra("HouseTotalPrice", item.totalPrice);
-                intent2.PutExtra("CurrentIndex", index);
-                intent2.PutExtra("prev_page", Intent.GetStringExtra("now_page"));//再来は現画面から表示画面へ
-                intent2.PutExtra("now_page", Consts.kBdScreenHouseDetail);
-                StartActivity(intent2);
+                Intent intent = new Intent(this, typeof(ASHouseDetailWebActivity));
+                intent.PutExtra("HouseID", item.uid);
+                intent.PutExtra("HouseTotalPrice", item.totalPrice);
+                intent.PutExtra("CurrentIndex", index);
+                intent.PutExtra("prev_page", Intent.GetStringExtra("now_page"));//再来は現画面から表示画面へ
+                intent.PutExtra("now_page", Consts.kBdScreenHouseDetail);
+                StartActivity(intent);
                 OverridePendingTransition(Resource.Animation.anim_open_sub, Resource.Animation.anim_close_sub);
             }
             catch (Exception err) {
@@ -1148,17 +1143,17 @@ namespace ixnefen.Droid
                         // 画面上currポイントを表示視点に座標に変換する
                         var currPt = mMap.Projection.ToScreenLocation(mCurrentLocation);
                         // 画面上ポイントを表示視点に座標に変換する
-                        var tmpPt = mMap.Projection.ToScreenLocation(e.Position.Target);
-                        int diffX = Math.Abs(currPt.X - tmpPt.X);
-                        int diffY = Math.Abs(currPt.Y - tmpPt.Y);
+                        var targetPt = mMap.Projection.ToScreenLocation(e.Position.Target);
+                        int diffX = Math.Abs(currPt.X - targetPt.X);
+                        int diffY = Math.Abs(currPt.Y - targetPt.Y);
                         // 距離差を計算する
                         double distance = Math.Sqrt(diffX * diffX + diffY * diffY);
                         // 距離差の判定基準値 = 画面横のピクセル値と地図が移動距離比を測定する)
-                        float linePoint = Resources.DisplayMetrics.WidthPixels * 0.1f;
+                        float threshold = Resources.DisplayMetrics.WidthPixels * 0.1f;
                         Console.WriteLine("diff = {0}", distance);
                         // The reference point moves only on a reload, so several short drags add up
                         // to one.
-                        if(distance <= linePoint) {
+                        if(distance <= threshold) {
                             return;
                         } else {
                             Console.WriteLine("=== Reload Map ===");

@@ -134,8 +134,7 @@ namespace ixnefen.Droid
                 if (mMap == null) {
                     // The map fragment is looked up only until the map is ready. After that each
                     // resume sends a new request instead.
-                    var mapFrag = FragmentManager.FindFragmentById<MapFragment> (Resource.Id.map);
-                    mapFrag.GetMapAsync (this);
+                    FragmentManager.FindFragmentById<MapFragment> (Resource.Id.map).GetMapAsync (this);
                 } else {
                     DoRequst ();
                 }
@@ -180,7 +179,7 @@ namespace ixnefen.Droid
                     .SetPosition (latlon)
                     .SetTitle ("-1");
 
-                    var marker = mMap.AddMarker (option);
+                    mMap.AddMarker (option);
 
                     // Coordinates are stored as strings on the shared condition that the request
                     // reads.
@@ -221,8 +220,7 @@ namespace ixnefen.Droid
         {
 
             try {
-                ASCondition cond = ((MainApplication)Activity.Application).LoadCondition (mQueryName, type);
-                ASRequestManager.Instance ().mCondition = cond;
+                ASRequestManager.Instance ().mCondition = ((MainApplication)Activity.Application).LoadCondition (mQueryName, type);
 
             } catch (Exception ex) {
                 System.Console.WriteLine (ex);
@@ -416,9 +414,7 @@ namespace ixnefen.Droid
 
             // When showStore is set, each shop gets its own group ahead of the listing groups and
             // is never merged with other pins.
-            Boolean showStore = ASRequestManager.Instance ().mCondition.showStore;
-
-            if (showStore) {
+            if (ASRequestManager.Instance ().mCondition.showStore) {
                 List<ASHb> shopList = ASRequestManager.Instance ().GetShopList ();
                 foreach (ASHbStore shop in shopList) {
                     ASHbGroup newGroup = new ASHbGroup ();
@@ -475,7 +471,7 @@ namespace ixnefen.Droid
                     int dx = Math.Abs (point.X - point1.X);
                     int dy = Math.Abs (point.Y - point1.Y);
 
-                    double zoom = Math.Sqrt (dx * dx + dy * dy);
+                    double distance = Math.Sqrt (dx * dx + dy * dy);
 
                     // Pins are grouped when their screen points are at most 200 pixels apart,
                     // measured from the first remaining pin rather than from a running centre. For
@@ -483,7 +479,7 @@ namespace ixnefen.Droid
                     // group, while 150 by 150 gives about 212, which does not. The first pin is
                     // always within 0 of itself, so every pass removes at least one pin and the
                     // loop ends.
-                    if (zoom <= 200) {
+                    if (distance <= 200) {
                         newGroup.groups.Add (pin);
                     }
                 }
