@@ -157,11 +157,9 @@ namespace ixnefen.Droid
                         // place until resetCompareListView rebuilds them.
                         CompareEditLayout editLayout = (CompareEditLayout)this.mLayoutScroll.FindViewWithTag(TAG_EDIT_VIEW + i);
                         ImageButton editButton = (ImageButton)editLayout.FindViewWithTag(0);
-                        var editState = editButton.Selected;
-                        if (editState)
+                        if (editButton.Selected)
                         {
-                            var house = editLayout.House;
-                            this.mHbHouseList.Remove(house);
+                            this.mHbHouseList.Remove(editLayout.House);
                         }
                     }
                     // The rebuild must come before changeEditState. The new overlays start shown,
@@ -175,8 +173,7 @@ namespace ixnefen.Droid
                     ISharedPreferencesEditor editor = sharedPreferences.Edit();
                     // The saved JSON is the remaining list in its current order, so a sorted order
                     // left on screen becomes the new default order.
-                    string value = JsonConvert.SerializeObject(this.mHbHouseList);
-                    editor.PutString(Consts.CompareJsonDataKey, value);
+                    editor.PutString(Consts.CompareJsonDataKey, JsonConvert.SerializeObject(this.mHbHouseList));
                     // Commit writes synchronously, so the stored list is up to date before
                     // anything else reads it.
                     editor.Commit();
@@ -213,43 +210,35 @@ namespace ixnefen.Droid
                     }
                     else if (position == 1)
                     {
-                        var comparator = new ComparePriceDecending();
-                        this.mHbHouseList.Sort(comparator);
+                        this.mHbHouseList.Sort(new ComparePriceDecending());
                     }
                     else if (position == 2)
                     {
-                        var comparator = new ComparePrice();
-                        this.mHbHouseList.Sort(comparator);
+                        this.mHbHouseList.Sort(new ComparePrice());
                     }
                     else if (position == 3)
                     {
-                        var comparator = new CompareFloorSpaceDecending();
-                        this.mHbHouseList.Sort(comparator);
+                        this.mHbHouseList.Sort(new CompareFloorSpaceDecending());
                     }
                     else if (position == 4)
                     {
-                        var comparator = new CompareFloorSpace();
-                        this.mHbHouseList.Sort(comparator);
+                        this.mHbHouseList.Sort(new CompareFloorSpace());
                     }
                     else if (position == 5)
                     {
-                        var comparator = new CompareHouseAgeDecending();
-                        this.mHbHouseList.Sort(comparator);
+                        this.mHbHouseList.Sort(new CompareHouseAgeDecending());
                     }
                     else if (position == 6)
                     {
-                        var comparator = new CompareHouseAge();
-                        this.mHbHouseList.Sort(comparator);
+                        this.mHbHouseList.Sort(new CompareHouseAge());
                     }
                     else if (position == 7)
                     {
-                        var comparator = new CompareDiscount();
-                        this.mHbHouseList.Sort(comparator);
+                        this.mHbHouseList.Sort(new CompareDiscount());
                     }
                     else if (position == 8)
                     {
-                        var comparator = new CompareUpdateTime();
-                        this.mHbHouseList.Sort(comparator);
+                        this.mHbHouseList.Sort(new CompareUpdateTime());
                     }
                     this.resetCompareListView();
                 }
@@ -278,28 +267,24 @@ namespace ixnefen.Droid
         private int ConvertPixelsToDp(float pixelValue)
         {
             // The fraction is cut off, not rounded. For example, 100 px at density 2.625 gives 38.
-            var dp = (int)((pixelValue) / Resources.DisplayMetrics.Density);
-            return dp;
+            return (int)((pixelValue) / Resources.DisplayMetrics.Density);
         }
 
         // Convert DPI value to pixel value and expire fractional part of the result
         private int ConvertDpToPixels(int dp)
         {
             // This also truncates: 45 dp at density 2.625 is 118.125, which becomes 118 px.
-            var pixel = (int)((dp) * Resources.DisplayMetrics.Density);
-            return pixel;
+            return (int)((dp) * Resources.DisplayMetrics.Density);
         }
 
         private void createCompareListView()
         {
             // ui
-            HorizontalScrollView mHoriztonalScrollView = FindViewById<HorizontalScrollView>(Resource.Id.horizontalScrollView);
             mScrollView = FindViewById<ScrollView>(Resource.Id.layout_scroll);
             this.mLayoutScroll = FindViewById<LinearLayout>(Resource.Id.layout_vertical);
 
             // 螢幕資訊
             var displayMetrics = Resources.DisplayMetrics;
-            var actionBar_height = this.ConvertDpToPixels(45);
             var height = displayMetrics.HeightPixels - this.ConvertDpToPixels(45);
 
             // 寬高計算基準
@@ -309,8 +294,6 @@ namespace ixnefen.Droid
             // 物件 logo 比例是 3:4 ，刪除於 layout 內 bottom 部分
             int logo_height = (int)(width * 0.75);
 
-            // 物件寬高
-            int house_height = top_textView_height + (width * this.mHbHouseList.Count);
             // This is the picture row plus eight text rows, the height the edit overlay has to
             // cover.
             int scrollView_height = logo_height + (textView_height * 8);
@@ -342,10 +325,10 @@ namespace ixnefen.Droid
                     houseLayout.AddView(itemLayout);
 
                     // 建立 Edit View
-                    int logoIconHeight = (int)(textView_height * 1.4);
+                    int checkboxSize = (int)(textView_height * 1.4);
                     // The overlay covers the whole column and sits above it in the RelativeLayout,
                     // so while editing, taps hit the overlay and not the column's detail click.
-                    this.createEditView(houseLayout, width, scrollView_height, logoIconHeight, index, house);
+                    this.createEditView(houseLayout, width, scrollView_height, checkboxSize, index, house);
 
                     this.mLayoutScroll.AddView(houseLayout);
                     index++;
@@ -353,11 +336,11 @@ namespace ixnefen.Droid
             }
         }
 
-        private void createEditView(RelativeLayout houseLayout, int width, int height, int logo_height, int index, ASHbHouse house)
+        private void createEditView(RelativeLayout houseLayout, int width, int height, int checkboxSize, int index, ASHbHouse house)
         {
             var editLayout = new CompareEditLayout(this);
             // The second height argument is the checkbox size, added on top of the column height.
-            editLayout.LayoutParameters = new RelativeLayout.LayoutParams(width, height + logo_height);
+            editLayout.LayoutParameters = new RelativeLayout.LayoutParams(width, height + checkboxSize);
             editLayout.SetBackgroundResource(Resource.Color.editViewBgColor);
             editLayout.House = house;
             editLayout.Tag = TAG_EDIT_VIEW + index;
@@ -371,10 +354,9 @@ namespace ixnefen.Droid
             imageButton.Tag = 0;
             imageButton.Click += (sender, e) =>
             {
-                var state = imageButton.Selected;
-                imageButton.Selected = !state;
+                imageButton.Selected = !imageButton.Selected;
             };
-            RelativeLayout.LayoutParams imageBtnParams = new RelativeLayout.LayoutParams(logo_height, logo_height);
+            RelativeLayout.LayoutParams imageBtnParams = new RelativeLayout.LayoutParams(checkboxSize, checkboxSize);
             imageBtnParams.AddRule(LayoutRules.AlignParentBottom);
             imageBtnParams.AddRule(LayoutRules.CenterHorizontal);
             editLayout.AddView(imageButton, imageBtnParams);
@@ -383,8 +365,7 @@ namespace ixnefen.Droid
             // have to be hit.
             editLayout.Click += (sender, e) =>
             {
-                var state = imageButton.Selected;
-                imageButton.Selected = !state;
+                imageButton.Selected = !imageButton.Selected;
             };
             houseLayout.AddView(editLayout);
         }
@@ -530,13 +511,11 @@ namespace ixnefen.Droid
                 // "物件名稱" text there.
                 if (y == 0 && house != null)
                 {
-                    var imageView = this.createListImageView(width, height, house);
-                    itemLayout.AddView(imageView);
+                    itemLayout.AddView(this.createListImageView(width, height, house));
                 }
                 else 
                 {
-                    var textView = this.createListTextView(width, height, bgColor, textColor, text);
-                    itemLayout.AddView(textView);
+                    itemLayout.AddView(this.createListTextView(width, height, bgColor, textColor, text));
                 }
             }
 
@@ -547,7 +526,7 @@ namespace ixnefen.Droid
                     return;
                 }
 
-                var app = (MainApplication)((Activity)this).Application;
+                var app = (MainApplication)this.Application;
                 // The detail screen receives a copy of the current, possibly sorted list, so the
                 // index passed below points into that same order.
                 app.mHouseDetailSimilarArray = new List<ASHb>(this.mHbHouseList);
@@ -563,8 +542,8 @@ namespace ixnefen.Droid
                     // stored order.
                     resultIntent.PutExtra("CurrentIndex", index);
                     this.SetResult(Result.Ok, resultIntent);
-                    ((Activity)this).Finish();
-                    ((Activity)this).OverridePendingTransition(Resource.Animation.activity_down_in, Resource.Animation.activity_down_out);
+                    this.Finish();
+                    this.OverridePendingTransition(Resource.Animation.activity_down_in, Resource.Animation.activity_down_out);
                     return;
                 }
 
@@ -579,7 +558,7 @@ namespace ixnefen.Droid
                 intent.PutExtra("now_page", Consts.kBdScreenHouseDetail);
 
                 this.StartActivity(intent);
-                ((Activity)this).OverridePendingTransition(Resource.Animation.activity_up_in, Resource.Animation.activity_down_in);
+                this.OverridePendingTransition(Resource.Animation.activity_up_in, Resource.Animation.activity_down_in);
             };
         }
 
@@ -615,8 +594,7 @@ namespace ixnefen.Droid
             // Houses with no pictures fall back to a local placeholder image.
             if (house.pictures.Count > 0)
             {
-                string url = house.pictures[0];
-                imageView.SetImage(url);
+                imageView.SetImage(house.pictures[0]);
             }
             else
             {
@@ -634,9 +612,9 @@ namespace ixnefen.Droid
             text.SetTextColor(Color.White);
             text.SetPadding(20, 0, 20, 0);
             // The name caption takes the bottom third of the picture.
-            RelativeLayout.LayoutParams imageBtnParams = new RelativeLayout.LayoutParams(width, height / 3);
-            imageBtnParams.AddRule(LayoutRules.AlignParentBottom);
-            layout.AddView(text, imageBtnParams);
+            RelativeLayout.LayoutParams textParams = new RelativeLayout.LayoutParams(width, height / 3);
+            textParams.AddRule(LayoutRules.AlignParentBottom);
+            layout.AddView(text, textParams);
 
             return layout;
         }

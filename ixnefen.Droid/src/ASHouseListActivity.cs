@@ -143,8 +143,7 @@ namespace ixnefen.Droid
             // so a version reply can still show the update dialog while this screen is visible but
             // paused.
             Xamarin.Forms.MessagingCenter.Subscribe<ASRequestManager, string>(this, Consts.N_GET_GREATE_HOME_VERSION_FROM_GOOGLE_PLAY_STORE_OK, (sender, data) => {
-                string store_version = data;
-                CheckAppVersionToUpdate(store_version);
+                CheckAppVersionToUpdate(data);
             });
             Xamarin.Forms.MessagingCenter.Subscribe<ASRequestManager>(this, Consts.N_GET_GREATE_HOME_VERSION_FROM_GOOGLE_PLAY_STORE_FAILED, (arg1) => {
                 
@@ -172,8 +171,7 @@ namespace ixnefen.Droid
             Xamarin.Forms.MessagingCenter.Subscribe<ASRequestManager, List<ASHb>>(this, Consts.N_GET_HOUSES_OK, (arg1, list) => {
                 // Each new result resets the sort button to the adapter's first title, because the
                 // list arrives in server order rather than the last chosen sort.
-                string sort_title = mSortAdapter.GetTitle(0);
-                mBtnSortInTop.Text = sort_title;
+                mBtnSortInTop.Text = mSortAdapter.GetTitle(0);
                 mTotalList = list;
                 
                 ReloadSortAdapter(mTotalList);
@@ -299,8 +297,7 @@ namespace ixnefen.Droid
                     bool isUpdateVersionNoRemind = mainApp.LoadIsUpdateVersionNoRemind();
                     if(!isUpdateVersionNoRemind)
                     {
-                        string bundle_id = this.PackageName;
-                        mainApp.DoGetIxneFenVersionFromGooglePlayStore(bundle_id);
+                        mainApp.DoGetIxneFenVersionFromGooglePlayStore(this.PackageName);
                     }
                 }
 
@@ -545,8 +542,7 @@ namespace ixnefen.Droid
             try
             {
                 // A single fix is enough: the search runs once and updates stop right after.
-                LatLng latlng = new LatLng(location.Latitude, location.Longitude);
-                CallRequestByLocation(latlng);
+                CallRequestByLocation(new LatLng(location.Latitude, location.Longitude));
 
                 mLocationManager.RemoveUpdates(this);
             }
@@ -594,8 +590,7 @@ namespace ixnefen.Droid
                 }
                 else
                 {
-                    LatLng latlng = new LatLng(location.Latitude, location.Longitude);
-                    CallRequestByLocation(latlng);
+                    CallRequestByLocation(new LatLng(location.Latitude, location.Longitude));
                 }
 
                 // Existing updates are removed before asking again so repeated calls keep one GPS
@@ -724,8 +719,8 @@ namespace ixnefen.Droid
 
                 ASCondition condition = ASRequestManager.Instance().mCondition;
                 string address = condition.county;
-                string convert_type = condition.transactionType;
-                if (convert_type == "sale" || convert_type == "rent")
+                string transactionType = condition.transactionType;
+                if (transactionType == "sale" || transactionType == "rent")
                 {
                     // Sell/Rent
                     List<ASCheckboxData> list = condition.regionDataArray;
@@ -755,7 +750,7 @@ namespace ixnefen.Droid
 
                     ASRequestManager.Instance().DoHbHouseRequest(mRequestTag, isFromLivingAreaQuery, false);
                 }
-                else if (convert_type == "price")
+                else if (transactionType == "price")
                 {
                     // Transaction
                     address += condition.region + condition.street;
@@ -852,8 +847,8 @@ namespace ixnefen.Droid
             View topView = FindViewById(Resource.Id.playstore_credential_picker_fragment);
             topView.Visibility = ViewStates.Visible;
             
-            mBtnMenu = (ImageButton)this.FindViewById<ImageButton>(Resource.Id.imgBtnMenu);
-            mBtnBack = (ImageButton)this.FindViewById<ImageButton>(Resource.Id.imgBtnBack);
+            mBtnMenu = this.FindViewById<ImageButton>(Resource.Id.imgBtnMenu);
+            mBtnBack = this.FindViewById<ImageButton>(Resource.Id.imgBtnBack);
             // The back button replaces the menu only for a life-circle search; every other entry
             // shows the menu.
             if(isBackToPreActivity && isFromLivingAreaQuery)
@@ -869,24 +864,24 @@ namespace ixnefen.Droid
                 mBtnMenu.Click += new System.EventHandler(OnClickListener);
             }
             
-            ImageButton imgBtnFavorite = (ImageButton)this.FindViewById<ImageButton>(Resource.Id.imgBtnFavorite);
+            ImageButton imgBtnFavorite = this.FindViewById<ImageButton>(Resource.Id.imgBtnFavorite);
             imgBtnFavorite.Visibility = ViewStates.Gone;
 
-            mBtnSortInTop = (Button)this.FindViewById<Button>(Resource.Id.btnSortInTop);
+            mBtnSortInTop = this.FindViewById<Button>(Resource.Id.btnSortInTop);
             mBtnSortInTop.Click += new System.EventHandler(OnClickListener);
 
-            mPageTopView = (LinearLayout)this.FindViewById<LinearLayout>(Resource.Id.pageInTopView);
+            mPageTopView = this.FindViewById<LinearLayout>(Resource.Id.pageInTopView);
             mPageNumTextView = FindViewById<TextView>(Resource.Id.txtvwPageNum);
             mPageNumTextView.Text = mTotalPageCount.ToString();
 
-            mBtnPageInTop = (Button)this.FindViewById<Button>(Resource.Id.btnPageInTop);
+            mBtnPageInTop = this.FindViewById<Button>(Resource.Id.btnPageInTop);
             mBtnPageInTop.Click += new System.EventHandler(OnClickListener);
             mBtnPageInTop.Text = "第 " + mPageIndex.ToString() + " 頁";
 
-            ImageButton imgBtnMapInTop = (ImageButton)this.FindViewById<ImageButton>(Resource.Id.imgBtnMapInTop);
+            ImageButton imgBtnMapInTop = this.FindViewById<ImageButton>(Resource.Id.imgBtnMapInTop);
             imgBtnMapInTop.Visibility = ViewStates.Gone;
 
-            mBtnQuery = (ImageButton)this.FindViewById<ImageButton>(Resource.Id.imgBtnQuery);
+            mBtnQuery = this.FindViewById<ImageButton>(Resource.Id.imgBtnQuery);
             mBtnQuery.Click += new System.EventHandler(OnClickListener);
         }
 
@@ -956,7 +951,7 @@ namespace ixnefen.Droid
 
         protected void SetTitle()
         {
-            TextView txtTitle = (TextView)this.FindViewById<TextView>(Resource.Id.txtTitle);
+            TextView txtTitle = this.FindViewById<TextView>(Resource.Id.txtTitle);
             txtTitle.Text = mTitle;
         }
 
@@ -970,9 +965,7 @@ namespace ixnefen.Droid
                 {
                     case Resource.Id.imgBtnMenu:  // Menu(菜單)
 
-                        bool isOpen = mDrawer.IsDrawerOpen(mMenuView);
-
-                        if (isOpen)
+                        if (mDrawer.IsDrawerOpen(mMenuView))
                         {
                             mDrawer.CloseDrawer(mMenuView);
                         }
@@ -1104,8 +1097,7 @@ namespace ixnefen.Droid
         
         private void CheckAppVersionToUpdate(string store_version)
         {
-            string current_app_version = GetAppVersion();
-            bool isNeedUpdate = CompareVersionArray(current_app_version, store_version);
+            bool isNeedUpdate = CompareVersionArray(GetAppVersion(), store_version);
             if(isNeedUpdate)
             {
                 CstmView.CustomAppVersionDialog dialog = new CstmView.CustomAppVersionDialog(this, Resource.Style.AppVersionDialog);
@@ -1121,7 +1113,7 @@ namespace ixnefen.Droid
             string packageName = this.PackageName;
 
             PackageInfo packageInfo;
-            if ((int) Build.VERSION.SdkInt >= 33)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Tiramisu)
             {
                 packageInfo = packageManager.GetPackageInfo(packageName,
                     PackageManager.PackageInfoFlags.Of(0));
@@ -1211,7 +1203,7 @@ namespace ixnefen.Droid
             };
 
             mSortAdapter = new ASSortAdapter(this, type);
-            ListView lstView = (ListView)this.FindViewById<ListView>(Resource.Id.listview_sort);
+            ListView lstView = this.FindViewById<ListView>(Resource.Id.listview_sort);
             lstView.Adapter = mSortAdapter;
             lstView.ItemClick += new EventHandler<AdapterView.ItemClickEventArgs>(OnSortItemClick);
         }
@@ -1283,7 +1275,7 @@ namespace ixnefen.Droid
             };
 
             mPageAdapter = new ASPageAdapter(this);
-            ListView lstView = (ListView)this.FindViewById<ListView>(Resource.Id.listview_page);
+            ListView lstView = this.FindViewById<ListView>(Resource.Id.listview_page);
             lstView.Adapter = mPageAdapter;
             lstView.ItemClick += new EventHandler<AdapterView.ItemClickEventArgs>(OnPageItemClick);
         }
@@ -1301,8 +1293,7 @@ namespace ixnefen.Droid
 
                 // The page list is zero-based while the condition's page number starts at 1, so
                 // position 0 requests page 1.
-                int inc_page = position + 1;
-                ASRequestManager.Instance().mCondition.page = inc_page.ToString();
+                ASRequestManager.Instance().mCondition.page = (position + 1).ToString();
 
                 DoRequest();
 
