@@ -100,7 +100,6 @@ namespace ixnefen.Droid
         public void OnActivityStopped(Activity activity)
         {
             mIsAppForeground = (activity != CrossCurrentActivity.Current.Activity) ? true : false;
-            Activity activityFront = CrossCurrentActivity.Current.Activity;
         }
 
         public void ShowInfoAlert(Context context, String message)
@@ -405,8 +404,7 @@ namespace ixnefen.Droid
             {
                 return new ASCondition(name, type);
             }
-            ASCondition list = JsonConvert.DeserializeObject<ASCondition>(jsonString);
-            return list;
+            return JsonConvert.DeserializeObject<ASCondition>(jsonString);
         }
 
         public void SaveCondition(ASCondition condition, String key="")
@@ -443,8 +441,7 @@ namespace ixnefen.Droid
             {
                 return new ASCondition();
             }
-            ASCondition condition = JsonConvert.DeserializeObject<ASCondition>(jsonString);
-            return condition;
+            return JsonConvert.DeserializeObject<ASCondition>(jsonString);
         }
 
         public void SaveSuggestCondition(ASCondition condition)
@@ -476,8 +473,7 @@ namespace ixnefen.Droid
             {
                 return new ASSettings();
             }
-            ASSettings condition = JsonConvert.DeserializeObject<ASSettings>(jsonString);
-            return condition;
+            return JsonConvert.DeserializeObject<ASSettings>(jsonString);
         }
 
         public void SaveSettingsCondition(ASSettings settings)
@@ -493,8 +489,7 @@ namespace ixnefen.Droid
         {
             ISharedPreferences mSharedPreferences = context.GetSharedPreferences(Consts.K_SHARED_PREFERENCES, FileCreationMode.Private);
             String xmlString = mSharedPreferences.GetString("favorites", "<objects></objects>");
-            List<ASHb> array = ASRequestManager.Instance().ParseHouse(xmlString);
-            return array;
+            return ASRequestManager.Instance().ParseHouse(xmlString);
         }
 
         public static void AddFavorite(Context context, ASHbHouse house)
@@ -556,22 +551,21 @@ namespace ixnefen.Droid
             ISharedPreferences mSharedPreferences = context.GetSharedPreferences(Consts.K_SHARED_PREFERENCES, FileCreationMode.Private);
             String xmlstring = mSharedPreferences.GetString("favorites", "<objects></objects>");
             String checkStr = "<id>" + house.uid + "</id>";
-            Boolean b = xmlstring.Contains(checkStr);
-            if (b && isUpdate)
+            Boolean isFavorite = xmlstring.Contains(checkStr);
+            if (isFavorite && isUpdate)
             {
                 String outString = ASRequestManager.Instance().ReplaceFromXmlString(xmlstring, house);
                 ISharedPreferencesEditor mSharedPreferencesEditor = mSharedPreferences.Edit();
                 mSharedPreferencesEditor.PutString("favorites", outString).Commit();
             }
-            return b;
+            return isFavorite;
         }
 
         public List<ASHb> LoadHistories(Context context)
         {
             ISharedPreferences mSharedPreferences = context.GetSharedPreferences(Consts.K_SHARED_PREFERENCES, FileCreationMode.Private);
             String xmlString = mSharedPreferences.GetString("history", "<objects></objects>");
-            List<ASHb> array = ASRequestManager.Instance().ParseHouse(xmlString);
-            return array;
+            return ASRequestManager.Instance().ParseHouse(xmlString);
         }
 
         public void AddHistory(Context context, ASHbHouse house)
@@ -673,8 +667,7 @@ namespace ixnefen.Droid
         public Boolean LoadIsUpdateVersionNoRemind()
         {
             ISharedPreferences mSharedPreferences = this.GetSharedPreferences(Consts.K_SHARED_PREFERENCES, FileCreationMode.Private);
-            Boolean isUpdateVersionNoRemind = mSharedPreferences.GetBoolean(Consts.K_IS_UPDATE_VERSION_NO_REMIND, false);
-            return isUpdateVersionNoRemind;
+            return mSharedPreferences.GetBoolean(Consts.K_IS_UPDATE_VERSION_NO_REMIND, false);
         }
 
         public void SaveIsUpdateVersionNoRemind(Boolean isUpdateVersionNoRemind)
@@ -926,8 +919,7 @@ namespace ixnefen.Droid
                 bundle.PutString("screen_name", screen_name);
                 bundle.PutString("screen_class", screen_class);
 
-                FirebaseAnalytics mFirebaseAnalytics = FirebaseAnalytics.GetInstance(this);
-                mFirebaseAnalytics.LogEvent("screen_view", bundle);
+                FirebaseAnalytics.GetInstance(this).LogEvent("screen_view", bundle);
             }
             catch (Exception exc)
             {
@@ -942,8 +934,7 @@ namespace ixnefen.Droid
                 Bundle bundle = new Bundle();
                 bundle.PutString(parameter_key, parameter_value);
 
-                FirebaseAnalytics mFirebaseAnalytics = FirebaseAnalytics.GetInstance(this);
-                mFirebaseAnalytics.LogEvent(event_name, bundle);
+                FirebaseAnalytics.GetInstance(this).LogEvent(event_name, bundle);
             }
             catch (Exception exc)
             {
@@ -953,8 +944,7 @@ namespace ixnefen.Droid
 
         public void ReportGoogleAnalyticsEventFromQuery(String event_name, Bundle parameters)
         {
-            FirebaseAnalytics mFirebaseAnalytics = FirebaseAnalytics.GetInstance(this);
-            mFirebaseAnalytics.LogEvent(event_name, parameters);
+            FirebaseAnalytics.GetInstance(this).LogEvent(event_name, parameters);
         }
 
         //----------------------------------- BigData ------------------------------------------------
@@ -986,8 +976,7 @@ namespace ixnefen.Droid
 
             if (checkSelfPermission(Android.Manifest.Permission.ReadPhoneState))
             {
-                TelephonyManager telephonyManager = (TelephonyManager)GetSystemService(Context.TelephonyService);
-                string deviceId = Settings.Secure.GetString(Application.Context.ContentResolver, Settings.Secure.AndroidId);;
+                string deviceId = Settings.Secure.GetString(Application.Context.ContentResolver, Settings.Secure.AndroidId);
                 pvdata += "&deviceid=" + deviceId;
             }
             else
@@ -1306,9 +1295,8 @@ namespace ixnefen.Droid
             {
                 Geocoder gecoder = new Geocoder(this, Java.Util.Locale.TraditionalChinese);
                 IList<Address> addressList = await gecoder.GetFromLocationAsync(latlng.Latitude, latlng.Longitude, 1);
-                IList<Address> list = addressList;
-                string county = list[0].AdminArea;
-                string region = list[0].Locality;
+                string county = addressList[0].AdminArea;
+                string region = addressList[0].Locality;
 
                 ASRequestManager.Instance().mCondition.county = county;
                 ASRequestManager.Instance().mCondition.region = region;
@@ -1432,22 +1420,21 @@ namespace ixnefen.Droid
         public Boolean checkSelfPermission(string permission)
         {
             int version = Int32.Parse(Android.OS.Build.VERSION.Sdk);
-            if (version < 23)
+            if (version < (int)Android.OS.BuildVersionCodes.M)
             {
                 return true;
             }
             else
             {
                 Android.Content.PM.Permission check = ContextCompat.CheckSelfPermission(this, permission);
-                Boolean b = (check == Android.Content.PM.Permission.Granted) ? true : false;
-                return b;
+                return check == Android.Content.PM.Permission.Granted;
             }
         }
 
         public Boolean checkSelfPermissions()
         {
             int version = Int32.Parse(Android.OS.Build.VERSION.Sdk);
-            if (version < 23)
+            if (version < (int)Android.OS.BuildVersionCodes.M)
             {
                 return true;
             }
@@ -1469,7 +1456,7 @@ namespace ixnefen.Droid
         public void requestPermissions(Activity activity)
         {
             int version = Int32.Parse(Android.OS.Build.VERSION.Sdk);
-            if (version < 23)
+            if (version < (int)Android.OS.BuildVersionCodes.M)
             {
                 return;
             }
