@@ -21,9 +21,9 @@ namespace ixnefen
         {
             client = new HttpClient();
 
-            // latitude and longitude are inserted with the invariant number format, so the coordinates keep a
-            // decimal point in every locale. The distance, transaction type and price range are
-            // fixed for every query.
+            // latitude and longitude are inserted with the invariant number format, so the
+            // coordinates keep a decimal point in every locale. The distance, transaction type and
+            // price range are fixed for every query.
             string queryXml = "<query tag=\"23434567\"><name>GetObjectsByLoaction</name><conditions><condition name=\"latitude\">" + latitude.ToString(CultureInfo.InvariantCulture) + "</condition><condition name=\"longitude\">" + longitude.ToString(CultureInfo.InvariantCulture) + "</condition><condition name=\"distance\">500</condition><condition name=\"transactionType\">sale</condition><condition name=\"priceStart\">0</condition><condition name=\"priceEnd\">不拘</condition></conditions></query>";
 
             // 送出的參數

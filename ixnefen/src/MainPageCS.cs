@@ -26,8 +26,8 @@ namespace ixnefen
             masterPage = new MasterPageCS();
             Flyout = masterPage;
 
-            // The start page is the map centred on latitude and longitude, and the menu later replaces it rather
-            // than pushing onto it.
+            // The start page is the map centred on latitude and longitude, and the menu later
+            // replaces it rather than pushing onto it.
             Detail = new NavigationPage(new MapPage(latitude, longitude))
             {
                 BarTextColor = Color.White,
